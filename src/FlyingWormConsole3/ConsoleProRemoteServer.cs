@@ -1,0 +1,20 @@
+using UnityEngine;
+using System;
+using System.Net.Sockets;
+#if UNITY_5 || UNITY_5_3_OR_NEWER || UNITY_IOS || UNITY_ANDROID
+using UnityEngine.SceneManagement;
+#endif
+
+namespace FlyingWormConsole3
+{
+	public class ConsoleProRemoteServer : MonoBehaviour
+	{
+		public bool	useNATPunch;
+		public int	port = 51000;
+
+		public void Awake()
+		{
+			Debug.Log( "Console Pro Remote Server is disabled in release mode, please use a Development build or define DEBUG to use it" );
+		}
+	}
+}

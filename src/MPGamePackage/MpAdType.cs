@@ -1,0 +1,15 @@
+using UnityEngine;
+using FENLEVIA.Toast;
+using FENLEVIA.Functions;
+
+namespace MPGamePackage
+{
+	/// <summary>
+	/// banner is 0, the default for any unset MpAdType value.
+	/// </summary>
+	public enum MpAdType
+	{
+		banner,
+		interstitial
+	}
+}
