@@ -1,0 +1,30 @@
+// Stand-in helper (no outside API): runs actions after some engine time, for the store and ad stand-ins.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+internal static class StubTimer
+{
+    static readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>>();
+    static float lastTime;
+
+    static StubTimer() { Host.Tick += Tick; }
+
+    // seconds 0: on the next frame.
+    internal static void After(float seconds, Action action)
+    {
+        pending.Add(new KeyValuePair<float, Action>(Time.time + seconds, action));
+    }
+
+    static void Tick()
+    {
+        if (Time.time < lastTime) pending.Clear(); // Host.Reset
+        lastTime = Time.time;
+        foreach (KeyValuePair<float, Action> p in pending.ToArray())
+            if (Time.time > p.Key)
+            {
+                pending.Remove(p);
+                p.Value();
+            }
+    }
+}
