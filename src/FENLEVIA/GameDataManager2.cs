@@ -8,10 +8,11 @@ namespace FENLEVIA
     {
         public static UserInfo userInfo_Cache;
         public static AdInfo adInfo_Cache;
+        public static GameSituation gameSituation_Cache;
 
         /// <summary>
         /// Must run before SoundManager.InitSoundManager, because that reads userInfo_Cache. When
-        /// isReset is set, every PlayerPrefs key is erased, so both records go back to their
+        /// isReset is set, every PlayerPrefs key is erased, so all three records go back to their
         /// defaults.
         /// </summary>
         public void InitGameDataManager2()
@@ -25,6 +26,7 @@ namespace FENLEVIA
             // Init Situation
             GameSituation situation = new GameSituation();
             situation.ResetGameSituation(5);
+            gameSituation_Cache = InitData<GameSituation>(DataType.GameSituation, situation);
 
             // Init UserInfo
             UserInfo initUserInfo = new UserInfo(commonData.beginCoin, commonData.beginStar, commonData.initCharcterType);
@@ -45,6 +47,10 @@ namespace FENLEVIA
 
                 case DataType.AdInfo:
                     SaveDataToJson<AdInfo>(dataType, adInfo_Cache);
+                    break;
+
+                case DataType.GameSituation:
+                    SaveDataToJson<GameSituation>(dataType, gameSituation_Cache);
                     break;
                 default:
                     break;

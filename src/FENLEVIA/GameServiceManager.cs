@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using FENLEVIA.UI;
-using FENLEVIA.Common;
 using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;
 using FENLEVIA.Util;

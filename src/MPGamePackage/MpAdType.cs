@@ -1,6 +1,4 @@
 using UnityEngine;
-using FENLEVIA.Toast;
-using FENLEVIA.Functions;
 
 namespace MPGamePackage
 {

@@ -5,7 +5,6 @@ using FENLEVIA.Util;
 using FENLEVIA.Base;
 using FENLEVIA.Logic;
 using FENLEVIA.Sdb;
-using FENLEVIA.Pool;
 
 namespace FENLEVIA.UI
 {

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
+using FENLEVIA.Sdb;
 
 namespace FENLEVIA.UI
 {

@@ -1,6 +1,4 @@
 using DG.Tweening;
-using FENLEVIA.Pattern;
-using FENLEVIA.System;
 using UnityEngine;
 using UnityEngine.UI;
 

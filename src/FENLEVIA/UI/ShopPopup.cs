@@ -9,7 +9,7 @@ using I2.Loc;
 using FENLEVIA.Base;
 using FENLEVIA.Logic;
 using FENLEVIA.Util;
-using Stores;
+using FENLEVIA.Sdb;
 
 namespace FENLEVIA.UI
 {
