@@ -1,7 +1,5 @@
-using Sirenix.OdinInspector;
 using System;
 using UnityEngine;
-using UnityEngine.UI.ProceduralImage;
 using FENLEVIA.Util;
 using FENLEVIA.Logic;
 using FENLEVIA.Sdb;

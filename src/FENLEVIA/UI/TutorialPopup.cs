@@ -4,7 +4,6 @@ using FENLEVIA.Base;
 using System;
 using System.Collections;
 using FENLEVIA.Util;
-using DG.Tweening.Plugins.Options;
 
 namespace FENLEVIA.UI
 {
