@@ -117,7 +117,14 @@ namespace MPGamePackage
 	}
       }
 
-
+      yield return DownloadBanner ();
+      if (attachNow) {
+	if (banner != null) {
+	  SetNewBanner (banner);
+	} else if (crossBanner != null) {
+	  SetNewBanner (crossBanner);
+	}
+      }
       bannerDownloadDone = true;
       yield break;
     }
