@@ -54,6 +54,7 @@ namespace FENLEVIA
 	  if (isButtonAnimation == true) {
 	    PlayButtonAni(false);
 	  }
+	  if (isPlayButtonClickSound)
 	  {
 	    Singleton<SoundManager>.Instance.PlayEffect(EffectSound.ButtonClick);
 	  }

@@ -146,5 +146,10 @@ namespace FENLEVIA
                 Invoke("DelayPlayEffect", delay);
             }
         }
+
+        void DelayPlayEffect()
+        {
+            effSource.PlayOneShot(effectDic[delayEffQueue.Dequeue()]);
+        }
     }
 }

@@ -174,7 +174,7 @@ namespace FENLEVIA.Logic
                     {
                         continue;
                     }
-                    InitBlock(new IntVec2(i, j), OnBlockType.NormalBlock, boardData[j,i]);
+                    InitBlock(new IntVec2(j, i), OnBlockType.NormalBlock, boardData[j,i]);
                 }
             }
             isTutorial = true;
@@ -608,7 +608,7 @@ namespace FENLEVIA.Logic
                         if (sameSpecBlockList[j].boomPos == boomBlockList[i].boomPos)
                         {
                             sameSpecBlockList[j].boomDir = BoomDir.Both;
-                            crossBoomPosList.Add(boomBlockList[j].boomPos);
+                            crossBoomPosList.Add(sameSpecBlockList[j].boomPos);
                             isExistList = true;
                             break;
                         }

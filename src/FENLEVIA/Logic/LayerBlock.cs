@@ -10,6 +10,8 @@ namespace FENLEVIA.Logic
     public interface IDisruptSpecialBlock
     {
         bool OnDisruptBlock(bool isFirstBreak);
+        bool isBreaked { get; }
+        OnBlockType savingBlockType { get; }
     }
 
     /// <summary>
@@ -101,11 +103,11 @@ namespace FENLEVIA.Logic
             {
                 isBreaked = true;
             }
-            // With blockingCnt of 2 the first hit goes to 1 and takes the else branch, which marks
-            // the block for destruction. Reaching 0 keeps a normal block and queues the layer
-            // animation. The return is true when the block is destroyed.
+            // With blockingCnt of 2 the first hit goes to 1, keeps a normal block and queues the
+            // layer animation; the hit that reaches 0 marks the block for destruction. The return
+            // is true when the block is destroyed.
             currBlockingCnt--;
-            if (currBlockingCnt == 0)
+            if (currBlockingCnt > 0)
             {
                 savingBlockType = OnBlockType.NormalBlock;
                 isLayer2Ani = true;
