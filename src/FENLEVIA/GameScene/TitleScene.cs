@@ -24,6 +24,7 @@ namespace FENLEVIA.GameScene
         public override void ShowDone()
         {
             base.ShowDone();
+            Debug.Log("[scene] TitleScene");
             StartCoroutine(ShowCrossBanner());
         }
 
