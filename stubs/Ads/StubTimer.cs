@@ -13,13 +13,20 @@ internal static class StubTimer
     // seconds 0: on the next frame.
     internal static void After(float seconds, Action action)
     {
+        CheckReset();
         pending.Add(new KeyValuePair<float, Action>(Time.time + seconds, action));
+    }
+
+    // Time going back means Host.Reset: what the last run left pending is dropped, what this run asked for kept.
+    static void CheckReset()
+    {
+        if (Time.time < lastTime) pending.Clear();
+        lastTime = Time.time;
     }
 
     static void Tick()
     {
-        if (Time.time < lastTime) pending.Clear(); // Host.Reset
-        lastTime = Time.time;
+        CheckReset();
         foreach (KeyValuePair<float, Action> p in pending.ToArray())
             if (Time.time > p.Key)
             {

@@ -110,11 +110,11 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    // Test-only switch: while takesPayment is true, purchases go through.
+    // Test-only: while takesPayment is true, purchases go through; owned holds the account's non-consumables.
     public static class FakeStore
     {
         public static bool takesPayment;
-        internal static readonly HashSet<string> owned = new HashSet<string>();
+        public static readonly HashSet<string> owned = new HashSet<string>();
     }
 
     public static class UnityPurchasing
