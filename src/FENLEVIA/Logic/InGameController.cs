@@ -61,6 +61,14 @@ namespace FENLEVIA.Logic
             isRoundEnd = false;
 
             var situation = GameDataManager2.gameSituation_Cache;
+            // The shared table keeps each special block's next line: a new round starts it over.
+            if (situation.inGameData.breakLineCount == 0)
+            {
+                foreach (var cycle in SdbInstance<GameSetting>.Get().specialBlockCycleDic.Values)
+                {
+                    cycle.nextClearedLine = 0;
+                }
+            }
             gameBoard.InitGameBoard(situation.boardData);
             InGameData.Instance.InitInGameData(situation.inGameData, changeItem);
             shapeGenerator.InitShapeGenerator(situation.shapeDatas, situation.blockIgnoreList);
