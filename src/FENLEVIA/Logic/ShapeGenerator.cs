@@ -566,12 +566,20 @@ namespace FENLEVIA.Logic
                 SaveShapeData saveShape = new SaveShapeData();
                 // The saved grid is the current, possibly rotated one; block types follow the same
                 // row-major order.
-                saveShape.blockArr = GameUtil.ArrLayoutToBoolArray(shapeList[i].shapeArrLayout); ;
+                OnBoardBlock[,] blocks = shapeList[i].blockArr;
+                saveShape.blockArr = new bool[blocks.GetLength(0), blocks.GetLength(1)];
                 saveShape.shapeID = shapeList[i].shapeID;
                 saveShape.onBlockTypes.Clear();
-                for (int j = 0; j < shapeList[i].blockTypeList.Count; j++)
+                for (int row = 0; row < blocks.GetLength(1); row++)
                 {
-                    saveShape.onBlockTypes.Add(shapeList[i].blockTypeList[j]);
+                    for (int col = 0; col < blocks.GetLength(0); col++)
+                    {
+                        if (blocks[col, row] != null)
+                        {
+                            saveShape.blockArr[col, row] = true;
+                            saveShape.onBlockTypes.Add(blocks[col, row].blockType);
+                        }
+                    }
                 }
                 save.Add(saveShape);
             }
