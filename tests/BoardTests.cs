@@ -18,15 +18,7 @@ namespace Tests
 
         static Driver Play(string[] rows, params int[] pieces)
         {
-            Driver d = Game.Start(Game.SavedRound(rows, pieces));
-            Assert.Null(d.Press("PlayButton"));
-            d.Wait(1.5f);
-            return d;
-        }
-
-        static string[] Rows(Driver d)
-        {
-            return d.Board().Split('\n').Take(8).ToArray();
+            return Game.Play(Game.SavedRound(rows, pieces));
         }
 
         static GameBoard Board()
@@ -83,18 +75,18 @@ namespace Tests
             Assert.Equal(Preview, CellColor(2, 2));
             Assert.Equal(Preview, CellColor(3, 3));
             Assert.NotEqual(Preview, CellColor(4, 2));
-            Assert.Equal(Empty, Rows(d)[2]);
+            Assert.Equal(Empty, Game.Rows(d)[2]);
 
             Release(d, square);
-            Assert.Equal("..NN....", Rows(d)[2]);
-            Assert.Equal("..NN....", Rows(d)[3]);
+            Assert.Equal("..NN....", Game.Rows(d)[2]);
+            Assert.Equal("..NN....", Game.Rows(d)[3]);
             Assert.NotEqual(Preview, CellColor(2, 2));
             Assert.Equal(4, InGameData.Instance.score);
 
             Assert.Null(d.Drag(1, 0, 7));
             Assert.Single(Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList);
             Assert.Null(d.Drag(2, 0, 6));
-            Assert.Equal("NNN.....", Rows(d)[6]);
+            Assert.Equal("NNN.....", Game.Rows(d)[6]);
             Assert.Equal(9, InGameData.Instance.score);
             d.Wait(0.5f);
             Assert.Equal(3, Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList.Count);
@@ -112,7 +104,7 @@ namespace Tests
             Vector3 home = Piece(0).transform.position;
             Assert.Null(d.Drag(0, x, y));
             d.Wait(0.5f);
-            Assert.Equal(rows, Rows(d));
+            Assert.Equal(rows, Game.Rows(d));
             Assert.Equal(0, InGameData.Instance.score);
             Assert.Equal(3, Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList.Count);
             Assert.Equal(home, Piece(0).transform.position);
@@ -126,7 +118,7 @@ namespace Tests
             int pooled = NormalPoolCount(d);
             Assert.Null(d.Drag(0, 7, 7));
             d.Wait(2);
-            Assert.All(Rows(d), r => Assert.Equal(Empty, r));
+            Assert.All(Game.Rows(d), r => Assert.Equal(Empty, r));
             // One cell, then 10 x 2 lines x 2 lines.
             Assert.Equal(41, InGameData.Instance.score);
             Assert.Equal(2, GameDataManager2.userInfo_Cache.star.val);
@@ -141,13 +133,13 @@ namespace Tests
             Driver d = Play(new[] { Empty, col, col, col, col, col, col, "LNNNNNN." }, 0, 0, 4);
             Assert.Null(d.Drag(0, 7, 7));
             d.Wait(2);
-            Assert.Equal("L.......", Rows(d)[7]);
+            Assert.Equal("L.......", Game.Rows(d)[7]);
             Assert.Equal(OnBlockType.NormalBlock, GameDataManager2.gameSituation_Cache.boardData[0, 7].onBlockType);
 
             // The column through it is filled: the second clear takes it.
             Assert.Null(d.Drag(1, 0, 0));
             d.Wait(2);
-            Assert.All(Rows(d), r => Assert.Equal(Empty, r));
+            Assert.All(Game.Rows(d), r => Assert.Equal(Empty, r));
             Assert.Equal(OnBlockType.None, GameDataManager2.gameSituation_Cache.boardData[0, 7].onBlockType);
         }
 
@@ -158,7 +150,7 @@ namespace Tests
             Driver d = Play(new[] { col, col, col, col, col, col, ".LNNNNNN", Empty }, 5, 4, 4);
             Assert.Null(d.Drag(0, 0, 6));
             d.Wait(2);
-            Assert.Equal(new[] { Empty, Empty, Empty, Empty, Empty, Empty, ".L......", "N......." }, Rows(d));
+            Assert.Equal(new[] { Empty, Empty, Empty, Empty, Empty, Empty, ".L......", "N......." }, Game.Rows(d));
             Assert.Equal(OnBlockType.NormalBlock, GameDataManager2.gameSituation_Cache.boardData[1, 6].onBlockType);
         }
 
@@ -169,7 +161,7 @@ namespace Tests
             Assert.Null(d.Drag(0, 7, 7));
             d.Wait(3);
             // Row 7, the first boom's column 3 and the second boom's row 2 are gone.
-            Assert.Equal(new[] { Empty, Empty, Empty, Empty, ".....N..", Empty, Empty, Empty }, Rows(d));
+            Assert.Equal(new[] { Empty, Empty, Empty, Empty, ".....N..", Empty, Empty, Empty }, Game.Rows(d));
             // One cell, then 10 x (1 line + 2 booms) x 1 line; a star for the line and each boom.
             Assert.Equal(31, InGameData.Instance.score);
             Assert.Equal(3, GameDataManager2.userInfo_Cache.star.val);
@@ -184,7 +176,7 @@ namespace Tests
             Driver d = Play(new[] { "BB.B..B.", col, col, col, col, col, col, "..NBNNNN" }, 1, 4, 4);
             Assert.Null(d.Drag(0, 0, 7));
             d.Wait(3);
-            Assert.All(Rows(d), r => Assert.Equal(Empty, r));
+            Assert.All(Game.Rows(d), r => Assert.Equal(Empty, r));
             var both = Board().boomAniPosList.Where(s => s.boomDir == BoomDir.Both).Select(s => s.pos.x + "," + s.pos.y);
             Assert.Equal(new[] { "3,0", "6,0" }, both.OrderBy(p => p));
             // One laser for each of the three other booms, two for each merged one.
@@ -204,7 +196,7 @@ namespace Tests
             Shape s = Piece(0);
             Hold(s, 5, 3, dx, dy);
             Release(d, s);
-            string[] rows = Rows(d);
+            string[] rows = Game.Rows(d);
             Assert.Equal(minY, System.Array.FindIndex(rows, r => r != Empty));
             Assert.Equal(minX, rows[minY].IndexOf('N'));
         }

@@ -35,12 +35,25 @@ namespace Tests
             return d;
         }
 
-        /// <summary>Title, play, and past the first-play tutorial (tapped away) into a normal round.</summary>
-        public static Driver StartRound(string prefs = null)
+        /// <summary>Title, then play.</summary>
+        public static Driver Play(string prefs)
         {
             Driver d = Start(prefs);
             Assert.Null(d.Press("PlayButton"));
             d.Wait(1.5f);
+            return d;
+        }
+
+        /// <summary>The board's rows as the driver prints them, top to bottom.</summary>
+        public static string[] Rows(Driver d)
+        {
+            return d.Board().Split('\n').Take(8).ToArray();
+        }
+
+        /// <summary>Title, play, and past the first-play tutorial (tapped away) into a normal round.</summary>
+        public static Driver StartRound(string prefs = null)
+        {
+            Driver d = Play(prefs);
             d.Press("TutorialButton");
             d.Wait(1.5f);
             return d;

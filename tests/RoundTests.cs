@@ -20,19 +20,6 @@ namespace Tests
         // after ## fills the spot every row and column still has a hole.
         static readonly string[] OneSpot = { "..NNN.NN", "NNN.NNNN", ".NNNNNNN", "NNNNNN.N", "N.NNNNNN", "NNNN.NNN", "NNNNNNN.", "NN.NNNNN" };
 
-        static Driver Play(string prefs)
-        {
-            Driver d = Game.Start(prefs);
-            Assert.Null(d.Press("PlayButton"));
-            d.Wait(1.5f);
-            return d;
-        }
-
-        static string[] Rows(Driver d)
-        {
-            return d.Board().Split('\n').Take(8).ToArray();
-        }
-
         static int Coins()
         {
             return GameDataManager2.userInfo_Cache.coin.val;
@@ -42,17 +29,17 @@ namespace Tests
         public void QuitAndStartAgainContinuesTheSameBoardAndScore()
         {
             string prefs = Game.SavedRound(new[] { "........", "........", "........", "........", "........", "........", "........", "NNNNNNN." }, new[] { 0, 1, 2 });
-            Driver d = Play(prefs);
+            Driver d = Game.Play(prefs);
             // A turned piece is saved turned.
             Assert.Null(d.Tap(2));
             Assert.Null(d.Drag(1, 0, 0));
-            string[] rows = Rows(d);
+            string[] rows = Game.Rows(d);
             Assert.Equal("NN......", rows[0]);
             Assert.Equal(2, InGameData.Instance.score);
             Assert.Contains(":2 #/#/#", d.Board());
 
-            d = Play(prefs);
-            Assert.Equal(rows, Rows(d));
+            d = Game.Play(prefs);
+            Assert.Equal(rows, Game.Rows(d));
             Assert.Equal(2, InGameData.Instance.score);
             Assert.Contains(":2 #/#/#", d.Board());
         }
@@ -60,7 +47,7 @@ namespace Tests
         [Fact]
         public void ChangeItemSwapsAPieceForOneThatFitsAndCostsCoins()
         {
-            Driver d = Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 1, 1 }, 100));
+            Driver d = Game.Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 1, 1 }, 100));
             Assert.Null(d.Press("ChangeItemButton"));
             Assert.Null(d.Tap(0));
             d.Wait(0.5f);
@@ -74,7 +61,7 @@ namespace Tests
         [Fact]
         public void ChangeItemWithoutCoinsOpensTheLackOfCoinsShop()
         {
-            Driver d = Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 1, 1 }, 0));
+            Driver d = Game.Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 1, 1 }, 0));
             Assert.Null(d.Press("ChangeItemButton"));
             d.Wait(0.5f);
             Assert.Equal(PopupType.ShopLackPopup, FENLEVIA.Util.Singleton<PopupManager>.Instance.popupStack.Peek());
@@ -84,7 +71,7 @@ namespace Tests
         [Fact]
         public void ChangeItemPressedAgainCancelsWithoutCost()
         {
-            Driver d = Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 1, 1 }, 100));
+            Driver d = Game.Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 1, 1 }, 100));
             Assert.Null(d.Press("ChangeItemButton"));
             Assert.Null(d.Press("ChangeItemButton"));
             // The tap rotates the 1x2 instead of swapping it.
@@ -96,7 +83,7 @@ namespace Tests
         [Fact]
         public void StuckHandStartsTheCountdownAndTheItemStopsIt()
         {
-            Driver d = Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 10, 10 }));
+            Driver d = Game.Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 10, 10 }));
             EndCounter counter = Object.FindObjectOfType<EndCounter>();
             Assert.True(counter.IsPlaying);
             Assert.Contains(d.log, l => l.Contains("EndCounter"));
@@ -111,7 +98,7 @@ namespace Tests
         [Fact]
         public void ShopOpenedDuringTheCountdownPausesIt()
         {
-            Driver d = Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 10, 10 }, 0));
+            Driver d = Game.Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 10, 10 }, 0));
             Assert.Null(d.Press("ChangeItemButton"));
             d.Wait(6);
             Assert.True(Object.FindObjectOfType<EndCounter>().IsPlaying);
@@ -124,7 +111,7 @@ namespace Tests
         public void NoFittingPieceEndsTheRoundAndKeepsTheHighScore()
         {
             string prefs = Game.SavedRound(OneSpot, new[] { 1, 10, 10 });
-            Driver d = Play(prefs);
+            Driver d = Game.Play(prefs);
             Assert.Null(d.Drag(0, 0, 0));
             Assert.Equal(GameEndState.NoSpace, InGameData.Instance.gameEndState);
             Assert.Equal(2, GameDataManager2.userInfo_Cache.highScore.val);
@@ -133,21 +120,21 @@ namespace Tests
             Assert.EndsWith("not interactable", d.Press("ChangeItemButton"));
 
             // Kept in the saved profile; the next play starts a new round.
-            d = Play(prefs);
+            d = Game.Play(prefs);
             Assert.Equal(2, GameDataManager2.userInfo_Cache.highScore.val);
             Assert.Equal(0, InGameData.Instance.score);
-            Assert.All(Rows(d), r => Assert.Equal("........", r));
+            Assert.All(Game.Rows(d), r => Assert.Equal("........", r));
         }
 
         [Fact]
         public void ContinueAfterTheEndOpensAHoleOnce()
         {
-            Driver d = Play(Game.SavedRound(OneSpot, new[] { 1, 10, 10 }));
+            Driver d = Game.Play(Game.SavedRound(OneSpot, new[] { 1, 10, 10 }));
             Assert.Null(d.Drag(0, 0, 0));
             Assert.Null(d.Press("ContinueButton"));
             // The video plays ~2 s, then the hole's blocks break one by one.
             d.Wait(5);
-            string[] rows = Rows(d);
+            string[] rows = Game.Rows(d);
             int top = System.Array.FindIndex(rows, r => r.Contains("....."));
             int left = rows[top].IndexOf(".....");
             Assert.True(rows.Skip(top).Take(5).All(r => r.Substring(left, 5) == "....."), string.Join("\n", rows));
@@ -165,7 +152,7 @@ namespace Tests
         public void ClearingEnoughLinesShowsTheUnlockPopup()
         {
             string side = ".....NNN";
-            Driver d = Play(Game.SavedRound(new[] { side, side, side, side, side, "NNNNN...", "NNNNN...", "NNNNN..." }, new[] { 10, 1, 1 }));
+            Driver d = Game.Play(Game.SavedRound(new[] { side, side, side, side, side, "NNNNN...", "NNNNN...", "NNNNN..." }, new[] { 10, 1, 1 }));
             Assert.Null(d.Drag(0, 5, 5));
             d.Wait(1);
             Assert.Equal(6, InGameData.Instance.BreakLineCount);
@@ -180,10 +167,10 @@ namespace Tests
             // new round starts the cycle over.
             for (int round = 0; round < 2; round++)
             {
-                Driver d = Play(Game.SavedRound(new[] { "N.......", "........", "........", "........", "........", "NNNNN...", "NNNNN...", "NNNNN..." }, new[] { 10, 1, 1 }));
+                Driver d = Game.Play(Game.SavedRound(new[] { "N.......", "........", "........", "........", "........", "NNNNN...", "NNNNN...", "NNNNN..." }, new[] { 10, 1, 1 }));
                 Assert.Null(d.Drag(0, 5, 5));
                 d.Wait(1);
-                Assert.Equal("B.......", Rows(d)[0]);
+                Assert.Equal("B.......", Game.Rows(d)[0]);
             }
         }
 
@@ -195,7 +182,7 @@ namespace Tests
         public void ClearedLinesScoreByTheRule(string bottom, string above, int score)
         {
             string[] rows = { above, above, above, above, above, above, above, bottom };
-            Driver d = Play(Game.SavedRound(rows, new[] { 0, 10, 10 }));
+            Driver d = Game.Play(Game.SavedRound(rows, new[] { 0, 10, 10 }));
             Assert.Null(d.Drag(0, 7, 7));
             Assert.Equal(score, InGameData.Instance.score);
         }

@@ -26,18 +26,6 @@ namespace Tests
             return step.board.Select(r => new string(r.Select(id => id == 0 ? '.' : 'N').ToArray())).ToArray();
         }
 
-        static string[] BoardRows(Driver d)
-        {
-            return d.Board().Split('\n').Take(8).ToArray();
-        }
-
-        static Driver Play(string prefs)
-        {
-            Driver d = Game.Start(prefs);
-            Assert.Null(d.Press("PlayButton"));
-            d.Wait(1.5f);
-            return d;
-        }
 
         static InGameController Ctrl()
         {
@@ -71,25 +59,25 @@ namespace Tests
             Assert.False(PopupOpen());
             Assert.False(SavedFirstTutorial(prefs));
             Assert.False(Ctrl().gameBoard.isTutorial);
-            Assert.Equal(empty, BoardRows(d));
+            Assert.Equal(empty, Game.Rows(d));
             Assert.Equal(3, Ctrl().shapeGenerator.shapeList.Count);
             // The board is unlocked again: a piece lands.
             Assert.Null(d.Drag(0, 0, 0));
-            Assert.NotEqual(empty, BoardRows(d));
+            Assert.NotEqual(empty, Game.Rows(d));
         }
 
         [Fact]
         public void FirstPlayShowsTutorialWithTheDataLayout()
         {
             TutorialStep first = Steps()[0];
-            Driver d = Play(null);
+            Driver d = Game.Play(null);
 
             Assert.Contains("SHOW PopUP: TutorialPopup", d.log);
             Assert.True(PopupOpen());
             Assert.Equal(1f, GroupAlpha(0));
             Assert.True(Ctrl().gameBoard.isTutorial);
             // Rows and columns as in the data file (a transposed layout differs).
-            Assert.Equal(Rows(first), BoardRows(d));
+            Assert.Equal(Rows(first), Game.Rows(d));
             Assert.Equal(first.shapes, Ctrl().shapeGenerator.shapeList.Select(s => s.shapeID).ToArray());
         }
 
@@ -98,13 +86,13 @@ namespace Tests
         {
             TutorialStep[] steps = Steps();
             string prefs = Game.NewPrefs();
-            Driver d = Play(prefs);
+            Driver d = Game.Play(prefs);
 
             DragTaughtPiece(d, steps[0]);
             // The landed piece completes the lines the step teaches to clear.
-            Assert.Equal(empty, BoardRows(d));
+            Assert.Equal(empty, Game.Rows(d));
             d.Wait(1f);
-            Assert.Equal(Rows(steps[1]), BoardRows(d));
+            Assert.Equal(Rows(steps[1]), Game.Rows(d));
             Assert.Equal(steps[1].shapes, Ctrl().shapeGenerator.shapeList.Select(s => s.shapeID).ToArray());
             Assert.Equal(0f, GroupAlpha(0));
             Assert.Equal(1f, GroupAlpha(1));
@@ -143,7 +131,7 @@ namespace Tests
         {
             string prefs = Game.NewPrefs();
             Game.StartRound(prefs);
-            Driver d = Play(prefs);
+            Driver d = Game.Play(prefs);
 
             Assert.DoesNotContain("SHOW PopUP: TutorialPopup", d.log);
             AssertNormalRound(d, prefs);
@@ -153,8 +141,8 @@ namespace Tests
         public void StepCountsOnlyTheTaughtMoveOnTheOpenCells()
         {
             TutorialStep first = Steps()[0];
-            Driver d = Play(null);
-            string[] rows = BoardRows(d);
+            Driver d = Game.Play(null);
+            string[] rows = Game.Rows(d);
             int other = first.piece == 2 ? 0 : 2;
 
             // The taught piece does not turn, the others do not move, locked cells refuse the drop.
@@ -164,7 +152,7 @@ namespace Tests
             Assert.Null(d.Drag(first.piece, 0, 0));
             d.Wait(1f);
 
-            Assert.Equal(rows, BoardRows(d));
+            Assert.Equal(rows, Game.Rows(d));
             Assert.Equal(3, Ctrl().shapeGenerator.shapeList.Count);
             Assert.Equal(0, InGameData.Instance.currTutoRotateCnt);
             Assert.Equal(0, Ctrl().gameBoard.tutoDragCount);
@@ -175,7 +163,7 @@ namespace Tests
         {
             TutorialStep[] steps = Steps();
             string prefs = Game.NewPrefs();
-            Driver d = Play(prefs);
+            Driver d = Game.Play(prefs);
             DragTaughtPiece(d, steps[0]);
             d.Wait(1f);
 
@@ -191,7 +179,7 @@ namespace Tests
             Assert.True(PopupOpen());
             Assert.Equal(1f, GroupAlpha(0));
             Assert.Equal(0f, GroupAlpha(1));
-            Assert.Equal(Rows(steps[0]), BoardRows(d));
+            Assert.Equal(Rows(steps[0]), Game.Rows(d));
             // The pieces reused from the left step are locked again: none turns.
             for (int i = 0; i < 3; i++) { Assert.Null(d.Tap(i)); }
             Assert.Equal(0, InGameData.Instance.currTutoRotateCnt);
