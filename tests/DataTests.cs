@@ -15,7 +15,6 @@ namespace Tests
     {
         static JObject Prefs(string file) { return JObject.Parse(File.ReadAllText(file)); }
 
-        static T Saved<T>(string file, DataType key) { return FastJson.Deserialize<T>((string)Prefs(file)[key.ToString()]); }
 
         /// <summary>A first start, then the saved data changed by hand: 777 coins, no sound settings, 4 ended games, score 42.</summary>
         static string ChangedProfile()
@@ -44,14 +43,14 @@ namespace Tests
             Game.Start(prefs);
             CommonSetting setting = SdbInstance<CommonSetting>.Get();
 
-            UserInfo user = Saved<UserInfo>(prefs, DataType.UserInfo);
+            UserInfo user = Game.Saved<UserInfo>(prefs, DataType.UserInfo);
             Assert.Equal(setting.beginCoin, user.coin.val);
             Assert.Equal(setting.beginStar, user.star.val);
             Assert.Equal(setting.initCharcterType, user.currCharacterType.val);
             Assert.Equal(new[] { setting.initCharcterType }, user.haveCharacterList);
             Assert.True(user.userSoundInfo.bgmOn && user.userSoundInfo.sfxOn);
-            Assert.Equal(0, Saved<AdInfo>(prefs, DataType.AdInfo).gameEndCount.val);
-            GameSituation situation = Saved<GameSituation>(prefs, DataType.GameSituation);
+            Assert.Equal(0, Game.Saved<AdInfo>(prefs, DataType.AdInfo).gameEndCount.val);
+            GameSituation situation = Game.Saved<GameSituation>(prefs, DataType.GameSituation);
             Assert.Equal(64, situation.boardData.Cast<SaveBlockData>().Count(b => b.onBlockType == OnBlockType.None));
             Assert.Equal(5, situation.inGameData.leftChangeItemCount);
         }
@@ -83,7 +82,7 @@ namespace Tests
             }
             Assert.Equal(setting.beginCoin, GameDataManager2.userInfo_Cache.coin.val);
             Assert.Equal(0, GameDataManager2.adInfo_Cache.gameEndCount.val);
-            Assert.Equal(setting.beginCoin, Saved<UserInfo>(prefs, DataType.UserInfo).coin.val);
+            Assert.Equal(setting.beginCoin, Game.Saved<UserInfo>(prefs, DataType.UserInfo).coin.val);
         }
 
         /// <summary>A saved round on the given board with no pieces and breakLine cleared lines; returns its generator.</summary>

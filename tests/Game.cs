@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Example;
 using FENLEVIA;
 using FENLEVIA.Logic;
@@ -57,6 +58,12 @@ namespace Tests
             d.Press("TutorialButton");
             d.Wait(1.5f);
             return d;
+        }
+
+        /// <summary>A record as the game saved it in the PlayerPrefs file.</summary>
+        public static T Saved<T>(string prefs, DataType key)
+        {
+            return FastJson.Deserialize<T>(JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty(key.ToString()).GetString());
         }
 
         /// <summary>

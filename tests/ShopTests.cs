@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using AdNetwork;
 using Example;
 using FENLEVIA;
@@ -45,12 +43,6 @@ namespace Tests
         static string CoinText(string area = "TitleCoinArea")
         {
             return GameObject.Find(area + "Text").GetComponent<Text>().text;
-        }
-
-        static UserInfo Saved(string prefs)
-        {
-            string json = JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty("UserInfo").GetString();
-            return FastJson.Deserialize<UserInfo>(json);
         }
 
         [Theory]
@@ -105,7 +97,7 @@ namespace Tests
             Assert.True(shown.Count > 2, "no count-up: " + string.Join(",", shown));
             Assert.Equal(shown.OrderBy(v => v), shown);
             Assert.Equal(end, GameDataManager2.userInfo_Cache.coin.val);
-            Assert.Equal(end, Saved(prefs).coin.val);
+            Assert.Equal(end, Game.Saved<UserInfo>(prefs, DataType.UserInfo).coin.val);
         }
 
         [Fact]
@@ -132,7 +124,7 @@ namespace Tests
             Assert.Contains("HIDE POPUP", d.log);
             Assert.Equal(100, GameDataManager2.userInfo_Cache.coin.val);
             Assert.Equal("100", CoinText());
-            Assert.Equal(100, Saved(prefs).coin.val);
+            Assert.Equal(100, Game.Saved<UserInfo>(prefs, DataType.UserInfo).coin.val);
         }
 
         [Fact]
@@ -155,7 +147,7 @@ namespace Tests
             int end = 100 + Setting.coins[3];
             Assert.Equal(end, GameDataManager2.userInfo_Cache.coin.val);
             Assert.Equal(end.ToString(), CoinText());
-            Assert.Equal(end, Saved(prefs).coin.val);
+            Assert.Equal(end, Game.Saved<UserInfo>(prefs, DataType.UserInfo).coin.val);
             Assert.Contains("HIDE POPUP", d.log);
         }
 
@@ -177,7 +169,7 @@ namespace Tests
                 Assert.Equal(5, cells.Length);
                 Assert.DoesNotContain(cells, c => c.StartsWith("Remove Ads"));
                 Assert.StartsWith("Free ", cells[0]);
-                Assert.True(Saved(prefs).isRemoveAd.val);
+                Assert.True(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isRemoveAd.val);
 
                 // No banner on the next start either.
                 Game.Start(prefs);

@@ -147,6 +147,23 @@ namespace Tests
             Assert.Contains("[app] Quit", d.log);
         }
 
+        [Fact]
+        public void LeavingTheAppPausesTheMusicAndRecordsWhenItLeft()
+        {
+            string prefs = Game.NewPrefs();
+            var d = Game.Start(prefs);
+            System.DateTime before = System.DateTime.Now.AddSeconds(-1);
+            d.Pause(true);
+            Assert.Contains("[sound] Pause Main", d.log);
+            AdInfo saved = Game.Saved<AdInfo>(prefs, DataType.AdInfo);
+            Assert.True(saved.isFocusOuted.val);
+            Assert.True(saved.outDateTime.val >= before);
+
+            d.Pause(false);
+            Assert.Contains("[sound] UnPause Main", d.log);
+            Assert.False(Game.Saved<AdInfo>(prefs, DataType.AdInfo).isFocusOuted.val);
+        }
+
         [Theory]
         [InlineData(false, 1)]
         [InlineData(true, 0)]

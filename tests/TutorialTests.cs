@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using Example;
 using FENLEVIA;
 using FENLEVIA.Logic;
@@ -42,12 +41,6 @@ namespace Tests
             return GameObject.Find("TutorialStep" + step).GetComponent<CanvasGroup>().alpha;
         }
 
-        static bool SavedFirstTutorial(string prefs)
-        {
-            string user = JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty("UserInfo").GetString();
-            return FastJson.Deserialize<UserInfo>(user).isFirstTutorial.val;
-        }
-
         static void DragTaughtPiece(Driver d, TutorialStep step)
         {
             Assert.Null(d.Drag(step.piece, step.openCells.Min(c => c.x), step.openCells.Min(c => c.y)));
@@ -57,7 +50,7 @@ namespace Tests
         static void AssertNormalRound(Driver d, string prefs)
         {
             Assert.False(PopupOpen());
-            Assert.False(SavedFirstTutorial(prefs));
+            Assert.False(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isFirstTutorial.val);
             Assert.False(Ctrl().gameBoard.isTutorial);
             Assert.Equal(empty, Game.Rows(d));
             Assert.Equal(3, Ctrl().shapeGenerator.shapeList.Count);
@@ -172,7 +165,7 @@ namespace Tests
             d.Wait(0.5f);
             d.Back();
             d.Wait(1f);
-            Assert.True(SavedFirstTutorial(prefs));
+            Assert.True(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isFirstTutorial.val);
             Assert.Null(d.Press("PlayButton"));
             d.Wait(1.5f);
 
