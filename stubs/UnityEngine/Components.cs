@@ -38,25 +38,21 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; Debug.Log("[sound] Stop " + ClipName(clip)); }
     }
 
+    // Nothing is drawn, so the start colour is not kept.
     public class ParticleSystem : Component
     {
-        MinMaxGradient color = new MinMaxGradient(Color.white, Color.white);
-
-        public MainModule main { get { return new MainModule(this); } }
+        public MainModule main { get { return new MainModule(); } }
         public void Play() { }
         public void Emit(int count) { }
 
         public struct MainModule
         {
-            ParticleSystem ps;
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public MinMaxGradient startColor { get { return ps.color; } set { ps.color = value; } }
+            public MinMaxGradient startColor { set { } }
         }
 
         public struct MinMaxGradient
         {
-            public Color colorMin, colorMax;
-            public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
+            public MinMaxGradient(Color min, Color max) { }
         }
     }
 

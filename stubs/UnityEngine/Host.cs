@@ -16,8 +16,8 @@ namespace UnityEngine
         public static event Action Tick;
         public static event Action<string> Logged;
         public static string resourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
-        public static string prefsFile = Environment.GetEnvironmentVariable("PREFS_FILE") ?? Path.Combine(AppContext.BaseDirectory, "playerprefs.json");
-        public static string wwwFolder = Environment.GetEnvironmentVariable("CROSSPROMO_DIR") ?? Path.Combine(AppContext.BaseDirectory, "crosspromo");
+        public static string prefsFile = Path.Combine(AppContext.BaseDirectory, "playerprefs.json");
+        public static string wwwFolder = Path.Combine(AppContext.BaseDirectory, "crosspromo");
         public static bool quitRequested;
         public static Vector3 mousePosition;
 
@@ -202,8 +202,8 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static string productName { get; set; } = "BlockPuzzle";
-        public static string version { get; set; } = "1.0";
+        public static string productName { get { return "BlockPuzzle"; } }
+        public static string version { get { return "1.0"; } }
         public static void OpenURL(string url) { Debug.Log("[url] " + url); }
         public static void Quit() { Debug.Log("[app] Quit"); Host.quitRequested = true; }
     }
@@ -211,7 +211,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Print(Text(message)); }
-        public static void LogWarning(object message) { Host.Print("Warning: " + Text(message)); }
         public static void LogError(object message) { Host.Print("Error: " + Text(message)); }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }

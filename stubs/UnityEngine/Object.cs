@@ -34,10 +34,6 @@ namespace UnityEngine
         public static void DestroyObject(Object obj) { Destroy(obj); }
         public static void DontDestroyOnLoad(Object target) { }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, true);
-        }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Cloner.Clone(original, parent, worldPositionStays);
@@ -77,14 +73,8 @@ namespace UnityEngine
             components.Add(rt);
             Host.objects.Add(this);
         }
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         public Transform transform { get { return rt; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (rt.p == null || rt.p.go.activeInHierarchy); } }
 
@@ -102,7 +92,6 @@ namespace UnityEngine
         /// </summary>
         public Component AddComponent(Type type)
         {
-            if (typeof(Transform).IsAssignableFrom(type)) return rt;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
@@ -134,15 +123,6 @@ namespace UnityEngine
             foreach (var c in components) { if (c is T t) r.Add(t); }
             return r.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = rt; t != null; t = (RectTransform)t.p)
-            {
-                var c = t.go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var r = new List<T>();
@@ -171,17 +151,14 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.rt; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
     }
 
     public class Behaviour : Component
     {
-        bool on = true;
-        public bool enabled { get { return on; } set { on = value; } }
-        public bool isActiveAndEnabled { get { return on && go.activeInHierarchy; } }
+        public bool enabled { get; set; } = true;
+        public bool isActiveAndEnabled { get { return enabled && go.activeInHierarchy; } }
     }
 
     public class UnityException : Exception
@@ -198,14 +175,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class HideInInspector : Attribute { }
-
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]

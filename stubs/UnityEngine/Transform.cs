@@ -13,7 +13,6 @@ namespace UnityEngine
         internal Vector3 ls = Vector3.one;
 
         public Vector3 localPosition { get { return lp; } set { lp = value; } }
-        public Quaternion localRotation { get { return lr; } set { lr = value; } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
 
         public Vector3 position
@@ -26,8 +25,6 @@ namespace UnityEngine
             get { return p == null ? lr : p.rotation * lr; }
             set { lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return p == null ? ls : Vector3.Scale(p.lossyScale, ls); } }
 
         public Vector3 TransformPoint(Vector3 v)
@@ -43,21 +40,12 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        public Transform parent { get { return p; } set { SetParent(value, true); } }
+        public Transform parent { get { return p; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
-        // Includes inactive children; "a/b" walks a path.
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/'))
-            {
-                t = t.children.Find(c => c.go.nm == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
+        // A direct child by name, inactive ones too.
+        public Transform Find(string n) { return children.Find(c => c.go.nm == n); }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
         public void SetParent(Transform parent, bool worldPositionStays)
