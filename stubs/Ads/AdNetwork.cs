@@ -11,7 +11,7 @@ namespace AdNetwork
         static Dictionary<string, int> caps;
         static readonly Dictionary<string, int> shows = new Dictionary<string, int>();
 
-        public static bool IsAvailable { get; private set; }
+        static bool available;
         public static event Action<bool> AvailabilityChanged;
         // placement, watched to the end
         public static event Action<string, bool> Closed;
@@ -44,11 +44,11 @@ namespace AdNetwork
 
         static void Load() { StubTimer.After(loadSeconds, () => SetAvailable(true)); }
 
-        static void SetAvailable(bool available)
+        static void SetAvailable(bool now)
         {
-            if (IsAvailable == available) return;
-            IsAvailable = available;
-            AvailabilityChanged?.Invoke(available);
+            if (available == now) return;
+            available = now;
+            AvailabilityChanged?.Invoke(now);
         }
     }
 

@@ -9,12 +9,12 @@ namespace DG.Tweening
     {
         static readonly System.Random random = new System.Random(0);
 
-        internal static float[] A(Vector3 v) { return new[] { v.x, v.y, v.z }; }
+        static float[] A(Vector3 v) { return new[] { v.x, v.y, v.z }; }
         static Vector3 V(float[] a) { return new Vector3(a[0], a[1], a[2]); }
 
         internal static Tweener To(object target, float duration, float[] start, float[] end, Action<float[]> set)
         {
-            return TweenManager.Add(new Tweener { target = target, duration = duration, start = start, end = end, by = (float[])end.Clone(), set = set });
+            return TweenManager.Add(new Tweener { target = target, duration = duration, start = start, end = end, set = set });
         }
 
         public static int DOKill(this Component target, bool complete = false)

@@ -6,33 +6,30 @@ using UnityEngine;
 namespace DG.Tweening
 {
     public enum Ease { Linear, OutQuad, InOutQuad, InOutSine, OutBack, InOutBack, OutBounce }
-    public enum LoopType { Restart, Yoyo }
+    public enum LoopType { Yoyo }
     public enum RotateMode { Fast }
 
     public abstract class Tween
     {
         internal object target;
         internal float duration, elapsed;
-        internal int loops = 1, loopsDone;
-        internal LoopType loopType;
+        internal int loops = 1, loopsDone;     // every loop is Yoyo; -1 loops forever
         internal Ease ease = Ease.OutQuad;
         internal float overshoot = 1.70158f;
-        internal bool active = true, complete;
-        internal float[] start, end, by;       // values at 0 and 1; the caller's end value (for SetRelative)
-        internal Func<float, float[]> offset;  // punch/shake: start + offset, back to start at 1
+        internal bool active = true;
+        internal float[] start, end, by;       // values at 0 and 1; DORotate's end value as given (for SetRelative)
+        internal Func<float, float[]> offset;  // punch/shake: start + offset (their end is their start)
         internal Action<float[]> set;
 
         // p: progress 0..1 within a loop
         internal void Apply(float p)
         {
-            float[] v = p <= 0 || (p >= 1 && offset != null) ? start : p >= 1 ? end : new float[start.Length];
-            if (p > 0 && p < 1)
-            {
-                float e = Evaluate(p);
-                float[] o = offset != null ? offset(e) : null;
-                for (int i = 0; i < v.Length; i++)
-                    v[i] = o != null ? start[i] + o[i] : start[i] + (end[i] - start[i]) * e;
-            }
+            if (p <= 0 || p >= 1) { set(p <= 0 ? start : end); return; }
+            float e = Evaluate(p);
+            float[] o = offset != null ? offset(e) : null;
+            float[] v = new float[start.Length];
+            for (int i = 0; i < v.Length; i++)
+                v[i] = start[i] + (o != null ? o[i] : (end[i] - start[i]) * e);
             set(v);
         }
 
@@ -45,16 +42,14 @@ namespace DG.Tweening
                 loopsDone++;
                 if (loops >= 0 && loopsDone >= loops) { Finish(); return; }
                 elapsed -= duration;
-                if (loopType == LoopType.Restart) Apply(0);
             }
             float f = elapsed / duration;
-            Apply(loopType == LoopType.Yoyo && loopsDone % 2 == 1 ? 1 - f : f);
+            Apply(loopsDone % 2 == 1 ? 1 - f : f);
         }
 
         internal void Finish()
         {
-            Apply(loopType == LoopType.Yoyo && loops % 2 == 0 ? 0 : 1);
-            complete = true;
+            Apply(loops % 2 == 0 ? 0 : 1);
             active = false;
         }
 
@@ -130,7 +125,7 @@ namespace DG.Tweening
     {
         readonly Tween tween;
         internal WaitForTween(Tween tween) { this.tween = tween; }
-        internal override bool KeepWaiting { get { return tween.active && !tween.complete; } }
+        internal override bool KeepWaiting { get { return tween.active; } }
     }
 
     public static class TweenSettingsExtensions
@@ -147,7 +142,6 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             t.loops = loops;
-            t.loopType = loopType;
             return t;
         }
 

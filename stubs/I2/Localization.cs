@@ -26,14 +26,12 @@ namespace I2.Loc
     // Sets the Text on its GameObject to the primary term's text; the secondary term names the font.
     public class Localize : MonoBehaviour
     {
-        public string Term;
         public string SecondaryTerm;
 
         public void SetTerm(string primary, string secondary)
         {
-            Term = primary;
             SecondaryTerm = secondary;
-            GetComponent<Text>().text = LocalizationManager.GetTranslation(Term);
+            GetComponent<Text>().text = LocalizationManager.GetTranslation(primary);
         }
     }
 
