@@ -24,7 +24,7 @@ namespace FENLEVIA
 namespace FENLEVIA.Logic
 {
     // Names match the capitalised third part of character product ids ("x_char_cat" is Cat).
-    public enum CharacterType { Cat, Dog, Rabbit, Bear }
+    public enum CharacterType { Cat, Dog }
 
     // Cause of the game over.
     public enum GameEndState { None, NoSpace, TimeOut }

@@ -45,8 +45,6 @@ namespace FENLEVIA
         CrossPromotionManager_new crossPromotion;
         PopupManager popupManager;
 
-        TitleScene titleScene;
-        InGameScene inGameScene;
         ShapeGenerator shapeGenerator;
         DynamicOnBoardBlockPool blockPool;
         ShopPopup shopPopup;
@@ -60,8 +58,7 @@ namespace FENLEVIA
 
             BuildManagers();
             BuildCanvas();
-            BuildTitle();
-            BuildInGame();
+            BuildScenes();
             BuildPopups();
             BuildCrossPromotion();
 
@@ -124,7 +121,7 @@ namespace FENLEVIA
             // Indexed by BoardParticleType.
             BoardParticlePool particlePool = Manager<BoardParticlePool>();
             Inspector.Set(particlePool, "particlePrefabs", new ParticleSystem[] {
-                UI<ParticleSystem>("Boom_Effect", prefabs, 0f, 0f), UI<ParticleSystem>("Layer2_Effect", prefabs, 0f, 0f) });
+                UI<ParticleSystem>("Boom_Effect", prefabs), UI<ParticleSystem>("Layer2_Effect", prefabs) });
 
             adManager = Manager<AdManager>();
             billingManager = Manager<BillingManager2>();
@@ -170,9 +167,17 @@ namespace FENLEVIA
             Inspector.Set(sceneManager, "bgManager", bg);
         }
 
-        void BuildTitle()
+        void BuildScenes()
         {
-            titleScene = Scene<TitleScene>("TitleScene");
+            SceneDictionary scenes = new SceneDictionary();
+            scenes.Add(SceneType.TitleScene, BuildTitle());
+            scenes.Add(SceneType.InGameScene, BuildInGame());
+            Inspector.Set(sceneManager, "sceneDic", scenes);
+        }
+
+        TitleScene BuildTitle()
+        {
+            TitleScene titleScene = Scene<TitleScene>("TitleScene");
             Transform t = titleScene.transform;
             titleScene.coinArea = MakeCoinArea("TitleCoinArea", t);
 
@@ -191,59 +196,27 @@ namespace FENLEVIA
             Button bannerButton = PlainButton("CrossBanner", t, 1080f, 240f, 0f, -780f, null);
             crossBanner = bannerButton.gameObject.AddComponent<CrossBanner>();
             Inspector.Set(crossBanner, "bg", bannerButton.GetComponent<Image>());
-            Inspector.Set(crossBanner, "appIcon", UI<Image>("CrossBannerIcon", bannerButton.transform, 160f, 160f, 92f, 0f));
+            Inspector.Set(crossBanner, "appIcon", UI<Image>("CrossBannerIcon", bannerButton.transform, 160f, 160f, 92f));
             Inspector.Set(crossBanner, "button", bannerButton);
             Inspector.Set(titleScene, "crossBanner", crossBanner);
+            return titleScene;
         }
 
-        void BuildInGame()
+        InGameScene BuildInGame()
         {
-            inGameScene = Scene<InGameScene>("InGameScene");
+            InGameScene inGameScene = Scene<InGameScene>("InGameScene");
             Transform t = inGameScene.transform;
             inGameScene.coinArea = MakeCoinArea("InGameCoinArea", t);
             MakeButton("CoinButton", inGameScene.coinArea.transform, 400f, 120f, 0f, 0f, inGameScene.OnPressedCoinButton);
 
-            blockPool = UI<DynamicOnBoardBlockPool>("BlockPool", t, 0f, 0f);
-            Inspector.Set(blockPool, "normalBlockPrefab", BlockPrefab<OnBoardBlock>("NormalBlock"));
-            BoomBlock boom = BlockPrefab<BoomBlock>("BoomBlock");
-            boom.ani = boom.gameObject.AddComponent<Animator>();
-            boom.frontImage = UI<Image>("Front", boom.transform, cellSize, cellSize);
-            boom.blockFade = UI<Image>("Fade", boom.transform, cellSize, cellSize);
-            boom.ps = UI<ParticleSystem>("Particle", boom.transform, 0f, 0f);
-            Inspector.Set(blockPool, "boomBlockPrefab", boom);
-            LayerBlock layer = BlockPrefab<LayerBlock>("LayerBlock");
-            Inspector.Set(layer, "frontImage", UI<Image>("Front", layer.transform, 85f, 85f));
-            Inspector.Set(layer, "blockingCnt", 2);
-            Inspector.Set(layer, "particle", UI<ParticleSystem>("Particle", layer.transform, 0f, 0f));
-            Inspector.Set(blockPool, "layerBlockPrefab", layer);
-
-            GameBoard board = UI<GameBoard>("GameBoard", t, boardWidth, boardWidth, 0f, 150f);
+            blockPool = BuildBlockPool(t);
+            GameBoard board = BuildBoard(t);
             shapeGenerator = UI<ShapeGenerator>("ShapeGenerator", t, 1080f, 300f, 0f, -620f);
-            BoardBlock cell = UI<Image>("BoardBlock", prefabs, cellSize, cellSize).gameObject.AddComponent<BoardBlock>();
-            Inspector.Set(cell, "blockImage", cell.GetComponent<Image>());
-            Inspector.Set(board, "blockPrefab", cell);
-            Inspector.Set(board, "boardBGTrs", UI<Image>("BoardBG", board.transform, boardWidth, boardWidth).transform);
-            Inspector.Set(board, "onBlockTrs", UI("OnBlocks", board.transform, boardWidth, boardWidth));
-            Inspector.Set(board, "boardSize", new IntVec2(8, 8));
-            Inspector.Set(board, "blockMargin", cellMargin);
-            Inspector.Set(board, "blockPool", blockPool);
             Inspector.Set(board, "shapeGenerator", shapeGenerator);
-            Inspector.Set(board, "boardInitColor", new Color(0.2f, 0.22f, 0.3f, 1f));
-            BoomLaserPool laserPool = UI<BoomLaserPool>("BoomLaserPool", board.transform, 0f, 0f);
-            BoomLaser laser = UI<Image>("BoomLaser", prefabs, boardWidth, cellSize).gameObject.AddComponent<BoomLaser>();
-            Inspector.Set(laser, "laserImage", laser.GetComponent<Image>());
-            Inspector.Set(laser, "laserSize", new Vector2(boardWidth, cellSize));
-            Inspector.Set(laserPool, "laserPrefab", laser);
-            Inspector.Set(board, "boomLaserPool", laserPool);
-            Inspector.Set(board, "eatingParticles", new ParticleSystem[] {
-                UI<ParticleSystem>("EatingParticleLeft", board.transform, 0f, 0f, -boardWidth / 2f, 0f),
-                UI<ParticleSystem>("EatingParticleRight", board.transform, 0f, 0f, boardWidth / 2f, 0f) });
-
             Inspector.Set(shapeGenerator, "shapePrefab", MakeShape("Shape", prefabs));
             Inspector.Set(shapeGenerator, "blockCount", 3);
             Inspector.Set(shapeGenerator, "gameBoard", board);
             Inspector.Set(shapeGenerator, "blockPool", blockPool);
-            Inspector.Set(shapeGenerator, "debugText", Label("DebugText", shapeGenerator.transform, 1080f, 60f, 0f, 180f));
 
             ChangeItem changeItem = UI<ChangeItem>("ChangeItem", t, 200f, 200f, -380f, -880f);
             Button itemButton = MakeButton("ChangeItemButton", changeItem.transform, 200f, 200f, 0f, 0f, inGameController.OnPressedChangeItem);
@@ -253,18 +226,18 @@ namespace FENLEVIA
             Inspector.Set(changeItem, "itemEnableCircle", BlankSprite("ItemEnableCircle"));
             Inspector.Set(changeItem, "iconTrs", UI<Image>("ChangeItemIcon", itemButton.transform, 120f, 120f).transform);
             Inspector.Set(changeItem, "eff_fade", UI<Image>("ChangeItemFade", changeItem.transform, 200f, 200f));
-            Inspector.Set(changeItem, "eff_circleParticle", UI<ParticleSystem>("ChangeItemParticle", changeItem.transform, 0f, 0f));
+            Inspector.Set(changeItem, "eff_circleParticle", UI<ParticleSystem>("ChangeItemParticle", changeItem.transform));
             Image costArea = UI<Image>("CostArea", changeItem.transform, 160f, 60f, 0f, -110f);
-            Text costText = Label("CostText", costArea.transform, 160f, 60f, 0f, 0f);
+            Text costText = UI<Text>("CostText", costArea.transform, 160f, 60f);
             Inspector.Set(changeItem, "costAreaGraphics", new Graphic[] { costArea, costText });
             Inspector.Set(changeItem, "costText", costText);
 
             EndCounter endCounter = UI<EndCounter>("EndCounter", t, 300f, 300f, 0f, 150f);
-            Inspector.Set(endCounter, "countText", Label("EndCountText", endCounter.transform, 300f, 300f, 0f, 0f));
+            Inspector.Set(endCounter, "countText", UI<Text>("EndCountText", endCounter.transform, 300f, 300f));
             InfoToast infoToast = UI<InfoToast>("InfoToast", t, 900f, 120f, 0f, -420f);
-            Inspector.Set(infoToast, "infoText", Label("InfoText", infoToast.transform, 900f, 120f, 0f, 0f));
+            Inspector.Set(infoToast, "infoText", UI<Text>("InfoText", infoToast.transform, 900f, 120f));
             // Each finger lies in the space its caller's positions are in: the pieces' and the item's parent.
-            ItemTutorial itemTutorial = UI<ItemTutorial>("ItemTutorial", t, 0f, 0f);
+            ItemTutorial itemTutorial = UI<ItemTutorial>("ItemTutorial", t);
             Inspector.Set(itemTutorial, "shapeFinger", UI<Image>("ShapeFinger", shapeGenerator.transform, 120f, 120f).transform);
             Inspector.Set(itemTutorial, "buttonFinger", UI<Image>("ButtonFinger", t, 120f, 120f).transform);
             Inspector.Set(changeItem, "endCounter", endCounter);
@@ -281,11 +254,45 @@ namespace FENLEVIA
             inGameController.buttonController = buttonController;
             inGameController.endCounter = endCounter;
             inGameController.infoToast = infoToast;
+            return inGameScene;
+        }
 
-            SceneDictionary scenes = new SceneDictionary();
-            scenes.Add(SceneType.TitleScene, titleScene);
-            scenes.Add(SceneType.InGameScene, inGameScene);
-            Inspector.Set(sceneManager, "sceneDic", scenes);
+        DynamicOnBoardBlockPool BuildBlockPool(Transform parent)
+        {
+            DynamicOnBoardBlockPool pool = UI<DynamicOnBoardBlockPool>("BlockPool", parent);
+            Inspector.Set(pool, "normalBlockPrefab", BlockPrefab<OnBoardBlock>("NormalBlock"));
+            BoomBlock boom = BlockPrefab<BoomBlock>("BoomBlock");
+            boom.frontImage = UI<Image>("Front", boom.transform, cellSize, cellSize);
+            boom.blockFade = UI<Image>("Fade", boom.transform, cellSize, cellSize);
+            boom.ps = UI<ParticleSystem>("Particle", boom.transform);
+            Inspector.Set(pool, "boomBlockPrefab", boom);
+            LayerBlock layer = BlockPrefab<LayerBlock>("LayerBlock");
+            Inspector.Set(layer, "frontImage", UI<Image>("Front", layer.transform, 85f, 85f));
+            Inspector.Set(layer, "blockingCnt", 2);
+            Inspector.Set(layer, "particle", UI<ParticleSystem>("Particle", layer.transform));
+            Inspector.Set(pool, "layerBlockPrefab", layer);
+            return pool;
+        }
+
+        GameBoard BuildBoard(Transform parent)
+        {
+            GameBoard board = UI<GameBoard>("GameBoard", parent, boardWidth, boardWidth, 0f, 150f);
+            Inspector.Set(board, "blockPrefab", Imaged<BoardBlock>("BoardBlock", prefabs, cellSize, cellSize, "blockImage"));
+            Inspector.Set(board, "boardBGTrs", UI<Image>("BoardBG", board.transform, boardWidth, boardWidth).transform);
+            Inspector.Set(board, "onBlockTrs", UI("OnBlocks", board.transform, boardWidth, boardWidth));
+            Inspector.Set(board, "boardSize", new IntVec2(8, 8));
+            Inspector.Set(board, "blockMargin", cellMargin);
+            Inspector.Set(board, "blockPool", blockPool);
+            Inspector.Set(board, "boardInitColor", new Color(0.2f, 0.22f, 0.3f, 1f));
+            BoomLaserPool laserPool = UI<BoomLaserPool>("BoomLaserPool", board.transform);
+            BoomLaser laser = Imaged<BoomLaser>("BoomLaser", prefabs, boardWidth, cellSize, "laserImage");
+            Inspector.Set(laser, "laserSize", new Vector2(boardWidth, cellSize));
+            Inspector.Set(laserPool, "laserPrefab", laser);
+            Inspector.Set(board, "boomLaserPool", laserPool);
+            Inspector.Set(board, "eatingParticles", new ParticleSystem[] {
+                UI<ParticleSystem>("EatingParticleLeft", board.transform, 0f, 0f, -boardWidth / 2f),
+                UI<ParticleSystem>("EatingParticleRight", board.transform, 0f, 0f, boardWidth / 2f) });
+            return board;
         }
 
         /// <summary>
@@ -305,13 +312,11 @@ namespace FENLEVIA
             popups.Add(PopupType.TutorialPopup, BuildTutorialPopup(layer));
             Inspector.Set(popupManager, "popupDic", popups);
 
-            LoadingPopup loading = Popup<LoadingPopup>("LoadingPopup", layer, 600f, 300f);
-            Label("LoadingText", loading.transform, 600f, 300f, 0f, 0f).text = "Loading...";
+            PopupBase loading = Popup<PopupBase>("LoadingPopup", layer, 600f, 300f);
+            UI<Text>("LoadingText", loading.transform, 600f, 300f).text = "Loading...";
             Inspector.Set(popupManager, "loadingPopup", loading);
 
-            Dimming dimming = UI<Image>("Dimming", prefabs, 1080f, 1920f).gameObject.AddComponent<Dimming>();
-            Inspector.Set(dimming, "dimImage", dimming.GetComponent<Image>());
-            Inspector.Set(popupManager, "dimmingPrefab", dimming);
+            Inspector.Set(popupManager, "dimmingPrefab", Imaged<Dimming>("Dimming", prefabs, 1080f, 1920f, "dimImage"));
 
             popupManager.coinPopupTrs = UI("CoinPopupLayer", layer, 1080f, 1920f);
         }
@@ -325,7 +330,7 @@ namespace FENLEVIA
             bgm.onValueChanged.AddListener(setting.OnToggleChangedBGM);
             Inspector.Set(setting, "sfxToggle", sfx);
             Inspector.Set(setting, "bgmToggle", bgm);
-            Inspector.Set(setting, "versionText", Label("VersionText", setting.transform, 400f, 80f, 0f, -380f));
+            Inspector.Set(setting, "versionText", UI<Text>("VersionText", setting.transform, 400f, 80f, 0f, -380f));
             CloseButton(setting, "SettingCloseButton");
             return setting;
         }
@@ -336,7 +341,7 @@ namespace FENLEVIA
         ShopPopup BuildShopPopup(Transform layer)
         {
             shopPopup = Popup<ShopPopup>("ShopPopup", layer, 900f, 500f);
-            Text title = Label("ShopTitle", shopPopup.transform, 600f, 100f, 0f, 180f);
+            Text title = UI<Text>("ShopTitle", shopPopup.transform, 600f, 100f, 0f, 180f);
             Inspector.Set(shopPopup, "shopTitleLocal", title.gameObject.AddComponent<Localize>());
             Inspector.Set(shopPopup, "shopCellPrefab", BuildShopCellPrefab());
             Inspector.Set(shopPopup, "eachSizeY", 180f);
@@ -353,12 +358,12 @@ namespace FENLEVIA
         ShopCell BuildShopCellPrefab()
         {
             ShopCell cell = UI<ShopCell>("ShopCell", prefabs, 800f, 160f);
-            Inspector.Set(cell, "iconImage", UI<Image>("Icon", cell.transform, 120f, 120f, -320f, 0f));
-            Inspector.Set(cell, "productText", Label("ProductText", cell.transform, 360f, 120f, -60f, 0f));
+            Inspector.Set(cell, "iconImage", UI<Image>("Icon", cell.transform, 120f, 120f, -320f));
+            Inspector.Set(cell, "productText", UI<Text>("ProductText", cell.transform, 360f, 120f, -60f));
             Button buy = MakeButton("BuyButton", cell.transform, 260f, 120f, 250f, 0f, cell.OnPressedBuyButton);
             Inspector.Set(cell, "button", buy);
             Inspector.Set(cell, "buttonImage", buy.GetComponent<Image>());
-            Text price = Label("PriceText", buy.transform, 240f, 100f, 0f, 0f);
+            Text price = UI<Text>("PriceText", buy.transform, 240f, 100f);
             Inspector.Set(cell, "priceText", price);
             Inspector.Set(cell, "priceLocalize", price.gameObject.AddComponent<Localize>());
             Inspector.Set(cell, "freeCoinSrc", MakeStoreSource(new Color(0.4f, 0.8f, 0.3f, 1f), "FreeCoinIcon"));
@@ -374,7 +379,7 @@ namespace FENLEVIA
             Inspector.Set(unlock, "shapeGene", shapeGenerator);
             Inspector.Set(unlock, "blockPool", blockPool);
             Inspector.Set(unlock, "showShape", MakeShape("UnlockShape", unlock.transform));
-            Inspector.Set(unlock, "congParticles", new ParticleSystem[] { UI<ParticleSystem>("CongParticle", unlock.transform, 0f, 0f) });
+            Inspector.Set(unlock, "congParticles", new ParticleSystem[] { UI<ParticleSystem>("CongParticle", unlock.transform) });
             CloseButton(unlock, "UnlockCloseButton");
             return unlock;
         }
@@ -392,7 +397,7 @@ namespace FENLEVIA
             {
                 groups[i] = UI<CanvasGroup>("TutorialStep" + i, tutorial.transform, 1000f, 300f);
                 groups[i].alpha = 0f;
-                Label("TutorialText" + i, groups[i].transform, 1000f, 300f, 0f, 0f);
+                UI<Text>("TutorialText" + i, groups[i].transform, 1000f, 300f);
             }
             Inspector.Set(tutorial, "tutoGroups", groups);
             PlainButton("TutorialButton", tutorial.transform, 1000f, 300f, 0f, 0f, tutorial.OnPressedTutorialPopup);
@@ -446,7 +451,7 @@ namespace FENLEVIA
             return Root(typeof(T).Name).AddComponent<T>();
         }
 
-        static RectTransform UI(string name, Transform parent, float w, float h, float x = 0f, float y = 0f)
+        static RectTransform UI(string name, Transform parent, float w = 0f, float h = 0f, float x = 0f, float y = 0f)
         {
             RectTransform rt = (RectTransform)new GameObject(name).transform;
             rt.SetParent(parent, false);
@@ -455,14 +460,20 @@ namespace FENLEVIA
             return rt;
         }
 
-        static T UI<T>(string name, Transform parent, float w, float h, float x = 0f, float y = 0f) where T : Component
+        static T UI<T>(string name, Transform parent, float w = 0f, float h = 0f, float x = 0f, float y = 0f) where T : Component
         {
             return UI(name, parent, w, h, x, y).gameObject.AddComponent<T>();
         }
 
-        static Text Label(string name, Transform parent, float w, float h, float x, float y)
+        /// <summary>
+        /// A component on an Image, which it holds in its field imageField.
+        /// </summary>
+        static T Imaged<T>(string name, Transform parent, float w, float h, string imageField) where T : Component
         {
-            return UI<Text>(name, parent, w, h, x, y);
+            Image image = UI<Image>(name, parent, w, h);
+            T component = image.gameObject.AddComponent<T>();
+            Inspector.Set(component, imageField, image);
+            return component;
         }
 
         static Button PlainButton(string name, Transform parent, float w, float h, float x, float y, UnityAction onClick)
@@ -504,15 +515,13 @@ namespace FENLEVIA
         static CoinArea MakeCoinArea(string name, Transform parent)
         {
             CoinArea coinArea = UI<CoinArea>(name, parent, 400f, 120f, 300f, 860f);
-            Inspector.Set(coinArea, "coinText", Label(name + "Text", coinArea.transform, 300f, 100f, 40f, 0f));
+            Inspector.Set(coinArea, "coinText", UI<Text>(name + "Text", coinArea.transform, 300f, 100f, 40f));
             return coinArea;
         }
 
         T BlockPrefab<T>(string name) where T : OnBoardBlock
         {
-            T block = UI<Image>(name, prefabs, cellSize, cellSize).gameObject.AddComponent<T>();
-            Inspector.Set(block, "blockBG", block.GetComponent<Image>());
-            return block;
+            return Imaged<T>(name, prefabs, cellSize, cellSize, "blockBG");
         }
 
         /// <summary>

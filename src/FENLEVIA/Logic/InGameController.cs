@@ -25,7 +25,6 @@ namespace FENLEVIA.Logic
         private const int changeItemMax = 5;
 
         private FirstPlayTutorial tutorial;
-        private bool isTutorialPlaying;
         private bool isRoundEnd;
 
         /// <summary>
@@ -53,11 +52,9 @@ namespace FENLEVIA.Logic
         {
             if (GameDataManager2.userInfo_Cache.isFirstTutorial.val)
             {
-                isTutorialPlaying = true;
                 tutorial.StartTutorial();
                 return;
             }
-            isTutorialPlaying = false;
             isRoundEnd = false;
 
             var situation = GameDataManager2.gameSituation_Cache;
@@ -82,7 +79,7 @@ namespace FENLEVIA.Logic
         /// </summary>
         public void LeaveRound()
         {
-            if (isTutorialPlaying)
+            if (gameBoard.isTutorial)
             {
                 tutorial.StopTutorial();
                 return;
@@ -104,7 +101,7 @@ namespace FENLEVIA.Logic
         /// </summary>
         public void OnPressedChangeItem()
         {
-            if (isTutorialPlaying || isRoundEnd) { return; }
+            if (gameBoard.isTutorial || isRoundEnd) { return; }
             if (shapeGenerator.IsUsingItem())
             {
                 changeItem.OnCancelUsingItem();

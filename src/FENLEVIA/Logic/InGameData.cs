@@ -15,7 +15,6 @@ namespace FENLEVIA.Logic
         public bool isCounting;
         public bool isCounted;
         public bool isReviveRespone;
-        public bool isShowBestScore;
         public bool isBoomBlock;
         public GameEndState gameEndState;
         public int currTutoRotateCnt;
@@ -50,7 +49,6 @@ namespace FENLEVIA.Logic
             isReviveRespone = data.isReviveRespone;
             isCounting = data.isCounting;
             isCounted = data.isCounted;
-            isShowBestScore = data.isShowBestScore;
             gameEndState = data.gameEndState;
             isBoomBlock = false;
             currTutoRotateCnt = 0;
@@ -66,7 +64,6 @@ namespace FENLEVIA.Logic
             data.isReviveRespone = isReviveRespone;
             data.isCounting = isCounting;
             data.isCounted = isCounted;
-            data.isShowBestScore = isShowBestScore;
             data.gameEndState = gameEndState;
         }
 

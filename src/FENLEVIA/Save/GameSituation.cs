@@ -16,11 +16,6 @@ namespace FENLEVIA
         public List<int> blockIgnoreList;
         public SaveInGameData inGameData;
 
-        public GameSituation()
-        {
-
-        }
-
         /// <summary>
         /// An empty 8x8 board, no pieces (so new ones are drawn) and a fresh SaveInGameData with
         /// changeItemMax item uses.

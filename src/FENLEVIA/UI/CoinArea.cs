@@ -46,11 +46,9 @@ namespace FENLEVIA.UI
 
         IEnumerator CountUp(int from, int to, float time)
         {
-            float currTime = 0f;
-            while (currTime < time)
+            for (float currTime = Time.deltaTime; currTime < time; currTime += Time.deltaTime)
             {
-                currTime += Time.deltaTime;
-                SetValue(from + (int)((to - from) * (currTime < time ? currTime / time : 1f)));
+                SetValue(from + (int)((to - from) * (currTime / time)));
                 yield return null;
             }
             SetValue(to);

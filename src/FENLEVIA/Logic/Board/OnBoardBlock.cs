@@ -57,17 +57,10 @@ namespace FENLEVIA.Logic
         /// </summary>
         public virtual void ActivateBlock(bool isActivate, float changeTime)
         {
-            if (greyRoutine != null)
-            {
-                StopCoroutine(greyRoutine);
-            }
+            greyRoutine = RestartCo(greyRoutine, isActivate ? null : FadeToGrey(changeTime));
             if (isActivate)
             {
                 blockBG.color = blockColor;
-            }
-            else
-            {
-                greyRoutine = StartCoroutine(FadeToGrey(changeTime));
             }
         }
 
