@@ -32,9 +32,8 @@ namespace Example
         /// <summary>Every Debug line since Start.</summary>
         public readonly List<string> log = new List<string>();
 
-        public static Driver Start(Settings s = null)
+        public static Driver Start(Settings s)
         {
-            s = s ?? new Settings();
             if (current != null) { Host.Logged -= current.log.Add; }
             Host.Reset();
             Host.prefsFile = s.prefsFile ?? defPrefs;
@@ -59,7 +58,7 @@ namespace Example
         public string Run(string line)
         {
             string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (a.Length == 0 || a[0].StartsWith("#")) { return null; }
+            if (a.Length == 0) { return null; }
             switch (a[0] + a.Length)
             {
                 case "wait2": Wait(float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture)); return null;
@@ -70,7 +69,6 @@ namespace Example
                 case "back1": Back(); return null;
                 case "pause2": Pause(a[1] == "on"); return null;
                 case "board1": return Board();
-                case "quit1": return null;
             }
             return "unknown command: " + line;
         }
@@ -94,7 +92,6 @@ namespace Example
         {
             Button b = Find<Button>(name, out string fail);
             if (b == null) { return "press " + name + fail; }
-            Host.mousePosition = b.transform.position;
             Send<IPointerDownHandler>(b.gameObject, h => h.OnPointerDown(new PointerEventData()));
             Host.Frame();
             Send<IPointerUpHandler>(b.gameObject, h => h.OnPointerUp(new PointerEventData()));
@@ -117,17 +114,27 @@ namespace Example
             return null;
         }
 
-        /// <summary>Drags the piece in the slot until its cell grid's top-left sits over board cell x (column), y (row).</summary>
+        /// <summary>Drags the piece in the slot until its cell grid's top-left sits over board cell x (column), y (row), then releases it.</summary>
         public string Drag(int slot, int x, int y)
         {
             Shape s = Piece(slot);
             if (s == null) { return "drag " + slot + ": no piece"; }
+            // Over the centre of the cells the piece must cover, nudged right and up so that for an even
+            // width or height GetCloseBoardBlockMinPos picks x and y as the first column and row.
+            Hold(s, x + (s.blockArr.GetLength(0) - 1) / 2f, y + (s.blockArr.GetLength(1) - 1) / 2f, 1, 1);
+            Send<IPointerUpHandler>(s.gameObject, h => h.OnPointerUp(new PointerEventData()));
+            Frames(5);
+            return null;
+        }
+
+        /// <summary>
+        /// Presses the piece and drags it until its centre is over board point (x, y), in cells, plus
+        /// (dx, dy) pixels; the finger stays down.
+        /// </summary>
+        public static void Hold(Shape s, float x, float y, float dx, float dy)
+        {
             GameBoard board = Object.FindObjectOfType<InGameController>().gameBoard;
             Vector2 p0 = board.GetBoardTrsPosByPos(new IntVec2(0, 0)), step = board.GetBoardTrsPosByPos(new IntVec2(1, 1)) - p0;
-            // The centre of the cells the piece must cover, nudged right and up so that for an even
-            // width or height GetCloseBoardBlockMinPos picks x and y as the first column and row.
-            Vector3 target = new Vector3(p0.x + (x + (s.blockArr.GetLength(0) - 1) / 2f) * step.x + 1,
-                p0.y + (y + (s.blockArr.GetLength(1) - 1) / 2f) * step.y + 1, 0);
             Vector3 from = s.transform.position;
             Host.mousePosition = from;
             Send<IPointerDownHandler>(s.gameObject, h => h.OnPointerDown(new PointerEventData()));
@@ -135,16 +142,13 @@ namespace Example
             // A first small move starts the drag; the piece then floats above the finger.
             Host.mousePosition = from += new Vector3(0, 5, 0);
             Host.Frame();
-            Vector3 to = target - (s.transform.position - from);
+            Vector3 to = new Vector3(p0.x + x * step.x + dx, p0.y + y * step.y + dy, 0) - (s.transform.position - from);
             for (int i = 1; i <= 10; i++)
             {
                 Host.mousePosition = from + (to - from) * (i / 10f);
                 Host.Frame();
             }
             Host.Frame();
-            Send<IPointerUpHandler>(s.gameObject, h => h.OnPointerUp(new PointerEventData()));
-            Frames(5);
-            return null;
         }
 
         /// <summary>Pointer down and up on the piece without moving: rotates it.</summary>
@@ -167,8 +171,8 @@ namespace Example
             var scenes = Object.FindObjectOfType<GameSceneManager>();
             var ctrl = Object.FindObjectOfType<InGameController>();
             var user = GameDataManager2.userInfo_Cache;
-            string goods = "coins " + (user == null ? 0 : user.coin.val) + "  stars " + (user == null ? 0 : user.star.val);
-            if (scenes == null || ctrl == null || scenes.currSceneType != SceneType.InGameScene)
+            string goods = "coins " + user.coin.val + "  stars " + user.star.val;
+            if (scenes.currSceneType != SceneType.InGameScene)
             {
                 return goods + "\n(board not shown)";
             }
@@ -200,9 +204,7 @@ namespace Example
         /// <summary>The piece whose home slot is left (0), middle (1) or right (2).</summary>
         static Shape Piece(int slot)
         {
-            var ctrl = Object.FindObjectOfType<InGameController>();
-            if (ctrl == null) { return null; }
-            foreach (Shape s in ctrl.shapeGenerator.shapeList)
+            foreach (Shape s in Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList)
             {
                 float x = ((Vector2)slotPos.GetValue(s)).x;
                 if ((x < -1 ? 0 : x > 1 ? 2 : 1) == slot) { return s; }

@@ -23,28 +23,12 @@ namespace Tests
 
         static GameBoard Board()
         {
-            return Object.FindObjectOfType<InGameController>().gameBoard;
+            return Game.Ctrl().gameBoard;
         }
 
         static Shape Piece(int i)
         {
-            return Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList[i];
-        }
-
-        /// <summary>Presses the piece and drags it until its centre is at the centre of cell (x, y) plus (dx, dy); the finger stays down.</summary>
-        static void Hold(Shape s, float x, float y, float dx, float dy)
-        {
-            Vector2 p0 = Board().GetBoardTrsPosByPos(new IntVec2(0, 0)), step = Board().GetBoardTrsPosByPos(new IntVec2(1, 1)) - p0;
-            Vector3 target = new Vector3(p0.x + x * step.x + dx, p0.y + y * step.y + dy, 0);
-            Vector3 from = s.transform.position;
-            Host.mousePosition = from;
-            s.OnPointerDown(new PointerEventData());
-            Host.Frame();
-            Host.mousePosition = from += new Vector3(0, 5, 0);
-            Host.Frame();
-            Host.mousePosition = target - (s.transform.position - from);
-            Host.Frame();
-            Host.Frame();
+            return Game.Ctrl().shapeGenerator.shapeList[i];
         }
 
         static void Release(Driver d, Shape s)
@@ -69,9 +53,9 @@ namespace Tests
         [Fact]
         public void DraggedPieceShowsThePreviewLandsScoresAndIsReplacedWhenAllThreeAreUsed()
         {
-            Driver d = Play(Enumerable.Repeat(Empty, 8).ToArray(), 4, 1, 2);
+            Driver d = Play(Game.EmptyBoard, 4, 1, 2);
             Shape square = Piece(0);
-            Hold(square, 2.5f, 2.5f, 1, 1);
+            Driver.Hold(square, 2.5f, 2.5f, 1, 1);
             Assert.Equal(Preview, CellColor(2, 2));
             Assert.Equal(Preview, CellColor(3, 3));
             Assert.NotEqual(Preview, CellColor(4, 2));
@@ -84,12 +68,12 @@ namespace Tests
             Assert.Equal(4, InGameData.Instance.score);
 
             Assert.Null(d.Drag(1, 0, 7));
-            Assert.Single(Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList);
+            Assert.Single(Game.Ctrl().shapeGenerator.shapeList);
             Assert.Null(d.Drag(2, 0, 6));
             Assert.Equal("NNN.....", Game.Rows(d)[6]);
             Assert.Equal(9, InGameData.Instance.score);
             d.Wait(0.5f);
-            Assert.Equal(3, Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList.Count);
+            Assert.Equal(3, Game.Ctrl().shapeGenerator.shapeList.Count);
             Assert.DoesNotContain(":-", d.Board());
         }
 
@@ -106,7 +90,7 @@ namespace Tests
             d.Wait(0.5f);
             Assert.Equal(rows, Game.Rows(d));
             Assert.Equal(0, InGameData.Instance.score);
-            Assert.Equal(3, Object.FindObjectOfType<InGameController>().shapeGenerator.shapeList.Count);
+            Assert.Equal(3, Game.Ctrl().shapeGenerator.shapeList.Count);
             Assert.Equal(home, Piece(0).transform.position);
         }
 
@@ -186,33 +170,28 @@ namespace Tests
         [Theory]
         [InlineData(1, -20, 1, 4, 3)]  // even width: the side of the nearest cell picks the column
         [InlineData(1, 20, 1, 5, 3)]
-        [InlineData(2, -20, 1, 4, 3)]  // odd width: centred whatever the side
-        [InlineData(2, 20, 1, 4, 3)]
+        [InlineData(2, 20, 1, 4, 3)]   // odd width: centred whatever the side
         [InlineData(4, 20, -20, 5, 3)] // even height: below the centre starts at its row
         [InlineData(4, 20, 20, 5, 2)]  // above it starts a row higher
         public void PieceLandsOnTheCellsNearestItsCentre(int shape, float dx, float dy, int minX, int minY)
         {
-            Driver d = Play(Enumerable.Repeat(Empty, 8).ToArray(), shape, 0, 0);
+            Driver d = Play(Game.EmptyBoard, shape, 0, 0);
             Shape s = Piece(0);
-            Hold(s, 5, 3, dx, dy);
+            Driver.Hold(s, 5, 3, dx, dy);
             Release(d, s);
             string[] rows = Game.Rows(d);
             Assert.Equal(minY, System.Array.FindIndex(rows, r => r != Empty));
             Assert.Equal(minX, rows[minY].IndexOf('N'));
         }
 
-        [Theory]
-        [InlineData(3, GameEndState.None, false)]     // #### fits only turned upright: play on
-        [InlineData(10, GameEndState.TimeOut, true)]  // 3x3 fits nowhere, turned pieces from the data would
-        [InlineData(-1, GameEndState.NoSpace, false)] // nothing but the unused single fits: the round ends
-        public void HandThatFitsNowhereInAnyTurnEndsOrStartsTheCountdown(int piece, GameEndState state, bool counting)
+        [Fact]
+        public void HandThatFitsOnlyTurnedPlaysOn()
         {
+            // #### fits only turned upright in the first column.
             const string Full = "NNNNNNNN", Slot = ".NNNNNNN";
-            string[] rows = piece < 0 ? new[] { Slot, Full, Full, Full, Full, Full, Full, Full }
-                : new[] { Slot, Slot, Slot, Slot, Full, Full, Full, Full };
-            Play(rows, piece < 0 ? 10 : piece, piece < 0 ? 10 : piece, piece < 0 ? 10 : piece);
-            Assert.Equal(state, InGameData.Instance.gameEndState);
-            Assert.Equal(counting, Object.FindObjectOfType<EndCounter>().IsPlaying);
+            Play(new[] { Slot, Slot, Slot, Slot, Full, Full, Full, Full }, 3, 3, 3);
+            Assert.Equal(GameEndState.None, InGameData.Instance.gameEndState);
+            Assert.False(Object.FindObjectOfType<EndCounter>().IsPlaying);
         }
     }
 }

@@ -3,7 +3,6 @@ using Example;
 using FENLEVIA;
 using FENLEVIA.Util;
 using MPGamePackage;
-using UnityEngine;
 using VoxelBusters.NativePlugins;
 using Xunit;
 
@@ -61,10 +60,7 @@ namespace Tests
             // A board where no 2x2 piece fits: the round ends once the change countdown runs out.
             string row = "N.N.N.N.";
             string prefs = Game.SavedRound(new[] { row, row, row, row, row, row, row, row }, new[] { 4, 4, 4 });
-            var user = FastJson.Deserialize<UserInfo>(PlayerPrefs.GetString(DataType.UserInfo.ToString()));
-            user.highScore.val = 4321;
-            PlayerPrefs.SetString(DataType.UserInfo.ToString(), FastJson.Serialize(user));
-            PlayerPrefs.Save();
+            Game.Change<UserInfo>(DataType.UserInfo, u => u.highScore.val = 4321);
             Driver d = Game.Start(prefs);
             Assert.Null(d.Press("RankingButton"));
             Assert.DoesNotContain("[leaderboard] highscore WEEK: 1. Player 4321", d.log);

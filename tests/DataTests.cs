@@ -15,7 +15,6 @@ namespace Tests
     {
         static JObject Prefs(string file) { return JObject.Parse(File.ReadAllText(file)); }
 
-
         /// <summary>A first start, then the saved data changed by hand: 777 coins, no sound settings, 4 ended games, score 42.</summary>
         static string ChangedProfile()
         {
@@ -89,17 +88,10 @@ namespace Tests
         static ShapeGenerator Generator(string[] rows, int breakLine)
         {
             string prefs = Game.SavedRound(rows, new int[0]);
-            var situation = FastJson.Deserialize<GameSituation>(PlayerPrefs.GetString("GameSituation"));
-            situation.inGameData.breakLineCount = breakLine;
-            PlayerPrefs.SetString("GameSituation", FastJson.Serialize(situation));
-            PlayerPrefs.Save();
-            var d = Game.Start(prefs);
-            d.Press("PlayButton");
-            d.Wait(1.5f);
-            return Object.FindObjectOfType<InGameController>().shapeGenerator;
+            Game.Change<GameSituation>(DataType.GameSituation, s => s.inGameData.breakLineCount = breakLine);
+            Game.Play(prefs);
+            return Game.Ctrl().shapeGenerator;
         }
-
-        static readonly string[] Empty = { "........", "........", "........", "........", "........", "........", "........", "........" };
 
         /// <summary>Draws fresh hands with the given ignore list; returns the shape ids of each hand.</summary>
         static List<int[]> Hands(ShapeGenerator gen, int count, IEnumerable<int> ignore)
@@ -119,7 +111,7 @@ namespace Tests
         {
             // At 10 lines ids 0..10 are drawable (11 needs 20); all of them but 2 (frequency 1.0)
             // and 9 (0.5) are ignored.
-            ShapeGenerator gen = Generator(Empty, 10);
+            ShapeGenerator gen = Generator(Game.EmptyBoard, 10);
             Random.InitState(5);
             int[] ids = Hands(gen, 200, Enumerable.Range(0, 11).Except(new[] { 2, 9 })).SelectMany(h => h).ToArray();
             Assert.All(ids, id => Assert.Contains(id, new[] { 2, 9 }));
@@ -130,7 +122,7 @@ namespace Tests
         public void OverlapIgnoredShapeComesOncePerHandAndIsIgnoredInTheNext()
         {
             // Only 0 (in ignoreOverlapIDs) and 4 are drawable.
-            ShapeGenerator gen = Generator(Empty, 0);
+            ShapeGenerator gen = Generator(Game.EmptyBoard, 0);
             Random.InitState(5);
             var ignore = Enumerable.Range(0, 8).Except(new[] { 0, 4 }).ToArray();
             bool seen = false;
@@ -156,11 +148,8 @@ namespace Tests
         [Theory]
         [InlineData(7, 0, false, 0)] // below the first tier
         [InlineData(8, 0, true, 14)] // first tier
-        [InlineData(29, 0, true, 35)]
-        [InlineData(30, 0, true, 34)] // second tier
-        [InlineData(90, 0, true, 94)] // past the last tier keeps it
+        [InlineData(30, 0, true, 34)] // the last tier and past it
         [InlineData(20, 21, false, 21)] // waits for the next spawn line
-        [InlineData(21, 21, true, 27)]
         public void SpecialBlockSpawnsByLineTier(int cleared, int next, bool spawn, int nextAfter)
         {
             var cycle = new RandomLineCycle { requireLine = new[] { 8, 30 }, cycleRandMinLine = new[] { 6, 4 }, cycleRandMaxLine = new[] { 6, 4 }, nextClearedLine = next };

@@ -19,6 +19,8 @@ namespace Tests
     /// </summary>
     static class Game
     {
+        public static readonly string[] EmptyBoard = Enumerable.Repeat("........", 8).ToArray();
+
         public static string NewPrefs()
         {
             string path = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
@@ -45,6 +47,11 @@ namespace Tests
             return d;
         }
 
+        public static InGameController Ctrl()
+        {
+            return UnityEngine.Object.FindObjectOfType<InGameController>();
+        }
+
         /// <summary>The board's rows as the driver prints them, top to bottom.</summary>
         public static string[] Rows(Driver d)
         {
@@ -64,6 +71,15 @@ namespace Tests
         public static T Saved<T>(string prefs, DataType key)
         {
             return FastJson.Deserialize<T>(JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty(key.ToString()).GetString());
+        }
+
+        /// <summary>Changes a record in the PlayerPrefs store that SavedRound last wrote.</summary>
+        public static void Change<T>(DataType key, Action<T> change)
+        {
+            T record = FastJson.Deserialize<T>(PlayerPrefs.GetString(key.ToString()));
+            change(record);
+            PlayerPrefs.SetString(key.ToString(), FastJson.Serialize(record));
+            PlayerPrefs.Save();
         }
 
         /// <summary>

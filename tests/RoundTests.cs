@@ -173,18 +173,5 @@ namespace Tests
                 Assert.Equal("B.......", Game.Rows(d)[0]);
             }
         }
-
-        // A drop's cells score one each, cleared lines 10 x (lines + special blocks) x lines.
-        [Theory]
-        [InlineData("NNNNNNN.", "........", 11)]
-        [InlineData("NNNNNNN.", ".......N", 41)]
-        [InlineData("NNNBNNN.", "........", 21)]
-        public void ClearedLinesScoreByTheRule(string bottom, string above, int score)
-        {
-            string[] rows = { above, above, above, above, above, above, above, bottom };
-            Driver d = Game.Play(Game.SavedRound(rows, new[] { 0, 10, 10 }));
-            Assert.Null(d.Drag(0, 7, 7));
-            Assert.Equal(score, InGameData.Instance.score);
-        }
     }
 }

@@ -156,6 +156,7 @@ namespace Tests
         {
             string prefs = Game.NewPrefs();
             FakeStore.owned.Add("remove_ad");
+            FakeStore.owned.Add("buy_char_dog");
             try
             {
                 Driver d = OpenShop(prefs, "iOS");
@@ -170,6 +171,8 @@ namespace Tests
                 Assert.DoesNotContain(cells, c => c.StartsWith("Remove Ads"));
                 Assert.StartsWith("Free ", cells[0]);
                 Assert.True(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isRemoveAd.val);
+                // A restored character is owned and saved too.
+                Assert.Contains(FENLEVIA.Logic.CharacterType.Dog, Game.Saved<UserInfo>(prefs, DataType.UserInfo).haveCharacterList);
 
                 // No banner on the next start either.
                 Game.Start(prefs);

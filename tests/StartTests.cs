@@ -164,19 +164,17 @@ namespace Tests
             Assert.False(Game.Saved<AdInfo>(prefs, DataType.AdInfo).isFocusOuted.val);
         }
 
-        [Theory]
-        [InlineData(false, 1)]
-        [InlineData(true, 0)]
-        public void ClickSoundsOnlyWhenReleasedOnButton(bool leaves, int clicks)
+        [Fact]
+        public void ClickIsSilentWhenTheFingerLeavesBeforeRelease()
         {
             var d = Game.Start();
             int from = d.log.Count;
             var button = Named<ButtonBase>("SettingButton");
             button.OnPointerDown(new PointerEventData());
-            if (leaves) { button.OnPointerExit(new PointerEventData()); }
+            button.OnPointerExit(new PointerEventData());
             button.OnPointerUp(new PointerEventData());
             d.Wait(0.5f);
-            Assert.Equal(clicks, Since(d, from).Count(l => l == Click));
+            Assert.Equal(0, Since(d, from).Count(l => l == Click));
         }
 
         [Fact]

@@ -12,8 +12,6 @@ namespace Tests
 {
     public class TutorialTests
     {
-        static readonly string[] empty = Enumerable.Repeat("........", 8).ToArray();
-
         static TutorialStep[] Steps()
         {
             return FastJson.Deserialize<TutorialData>(File.ReadAllText(Path.Combine(Host.resourcesFolder, "TutorialData.json"))).steps;
@@ -23,12 +21,6 @@ namespace Tests
         static string[] Rows(TutorialStep step)
         {
             return step.board.Select(r => new string(r.Select(id => id == 0 ? '.' : 'N').ToArray())).ToArray();
-        }
-
-
-        static InGameController Ctrl()
-        {
-            return Object.FindObjectOfType<InGameController>();
         }
 
         static bool PopupOpen()
@@ -51,12 +43,12 @@ namespace Tests
         {
             Assert.False(PopupOpen());
             Assert.False(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isFirstTutorial.val);
-            Assert.False(Ctrl().gameBoard.isTutorial);
-            Assert.Equal(empty, Game.Rows(d));
-            Assert.Equal(3, Ctrl().shapeGenerator.shapeList.Count);
+            Assert.False(Game.Ctrl().gameBoard.isTutorial);
+            Assert.Equal(Game.EmptyBoard, Game.Rows(d));
+            Assert.Equal(3, Game.Ctrl().shapeGenerator.shapeList.Count);
             // The board is unlocked again: a piece lands.
             Assert.Null(d.Drag(0, 0, 0));
-            Assert.NotEqual(empty, Game.Rows(d));
+            Assert.NotEqual(Game.EmptyBoard, Game.Rows(d));
         }
 
         [Fact]
@@ -68,10 +60,10 @@ namespace Tests
             Assert.Contains("SHOW PopUP: TutorialPopup", d.log);
             Assert.True(PopupOpen());
             Assert.Equal(1f, GroupAlpha(0));
-            Assert.True(Ctrl().gameBoard.isTutorial);
+            Assert.True(Game.Ctrl().gameBoard.isTutorial);
             // Rows and columns as in the data file (a transposed layout differs).
             Assert.Equal(Rows(first), Game.Rows(d));
-            Assert.Equal(first.shapes, Ctrl().shapeGenerator.shapeList.Select(s => s.shapeID).ToArray());
+            Assert.Equal(first.shapes, Game.Ctrl().shapeGenerator.shapeList.Select(s => s.shapeID).ToArray());
         }
 
         [Fact]
@@ -83,10 +75,10 @@ namespace Tests
 
             DragTaughtPiece(d, steps[0]);
             // The landed piece completes the lines the step teaches to clear.
-            Assert.Equal(empty, Game.Rows(d));
+            Assert.Equal(Game.EmptyBoard, Game.Rows(d));
             d.Wait(1f);
             Assert.Equal(Rows(steps[1]), Game.Rows(d));
-            Assert.Equal(steps[1].shapes, Ctrl().shapeGenerator.shapeList.Select(s => s.shapeID).ToArray());
+            Assert.Equal(steps[1].shapes, Game.Ctrl().shapeGenerator.shapeList.Select(s => s.shapeID).ToArray());
             Assert.Equal(0f, GroupAlpha(0));
             Assert.Equal(1f, GroupAlpha(1));
 
@@ -97,7 +89,7 @@ namespace Tests
             {
                 Assert.Null(d.Tap(steps[1].piece));
                 d.Wait(1f);
-                Assert.True(Ctrl().gameBoard.isTutorial);
+                Assert.True(Game.Ctrl().gameBoard.isTutorial);
             }
             Assert.Null(d.Tap(steps[1].piece));
             d.Wait(1.5f);
@@ -146,9 +138,9 @@ namespace Tests
             d.Wait(1f);
 
             Assert.Equal(rows, Game.Rows(d));
-            Assert.Equal(3, Ctrl().shapeGenerator.shapeList.Count);
+            Assert.Equal(3, Game.Ctrl().shapeGenerator.shapeList.Count);
             Assert.Equal(0, InGameData.Instance.currTutoRotateCnt);
-            Assert.Equal(0, Ctrl().gameBoard.tutoDragCount);
+            Assert.Equal(0, Game.Ctrl().gameBoard.tutoDragCount);
         }
 
         [Fact]
