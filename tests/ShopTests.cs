@@ -194,16 +194,28 @@ namespace Tests
         }
 
         [Fact]
-        public void RemoveAdCellButtonAnswersNotImpl()
+        public void PaidRemoveAdFromItsConfirmationPopupHidesBannerAndRemovesCell()
         {
-            Driver d = OpenShop();
+            string prefs = Game.NewPrefs();
+            Driver d = OpenShop(prefs);
             Assert.Null(d.Press("BuyButton1"));
-            d.Wait(0.5f);
+            d.Wait(1);
+            Assert.Equal(new[] { PopupType.RemoveAdPopup, PopupType.ShopPopup }, PopupManager.Instance.popupStack);
+            FakeStore.takesPayment = true;
+            try
+            {
+                Assert.Null(d.Press("RemoveAdBuyButton"));
+                d.Wait(1);
+            }
+            finally
+            {
+                FakeStore.takesPayment = false;
+            }
 
-            Assert.Contains("Error: This PopupType is Not Impl!!", d.log);
-            Assert.DoesNotContain(d.log, l => l.StartsWith("[Billing]"));
-            Assert.True(Banner.IsShowing);
-            Assert.Equal(100, GameDataManager2.userInfo_Cache.coin.val);
+            Assert.True(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isRemoveAd.val);
+            Assert.False(Banner.IsShowing);
+            Assert.DoesNotContain(Cells(), c => c.StartsWith("Remove Ads"));
+            Assert.Equal(new[] { PopupType.ShopPopup }, PopupManager.Instance.popupStack);
         }
     }
 }

@@ -308,6 +308,7 @@ namespace FENLEVIA
             PopupDictionary popups = new PopupDictionary();
             popups.Add(PopupType.SettingPopup, BuildSettingPopup(layer));
             popups.Add(PopupType.ShopPopup, BuildShopPopup(layer));
+            popups.Add(PopupType.RemoveAdPopup, BuildRemoveAdPopup(layer));
             popups.Add(PopupType.ShapeUnlockPopup, BuildShapeUnlockPopup(layer));
             popups.Add(PopupType.TutorialPopup, BuildTutorialPopup(layer));
             Inspector.Set(popupManager, "popupDic", popups);
@@ -371,6 +372,14 @@ namespace FENLEVIA
             Inspector.Set(cell, "coinSrc", MakeStoreSource(new Color(1f, 0.8f, 0.2f, 1f), "CoinIcon"));
             Inspector.Set(cell, "manyCoinSprite", BlankSprite("ManyCoinIcon"));
             return cell;
+        }
+
+        RemoveAdPopup BuildRemoveAdPopup(Transform layer)
+        {
+            RemoveAdPopup removeAd = Popup<RemoveAdPopup>("RemoveAdPopup", layer, 800f, 600f);
+            MakeButton("RemoveAdBuyButton", removeAd.transform, 300f, 120f, 0f, -150f, removeAd.OnPressedBuyButton);
+            CloseButton(removeAd, "RemoveAdCloseButton");
+            return removeAd;
         }
 
         ShapeUnlockPopup BuildShapeUnlockPopup(Transform layer)
