@@ -181,7 +181,8 @@ namespace Example
                 for (int x = 0; x < 8; x++)
                 {
                     OnBoardBlock b = ctrl.gameBoard.GetBlockByOnBoard(new IntVec2(x, y));
-                    sb.Append(b == null ? '.' : b.blockType.ToString()[0]);
+                    // A layer block's first clear leaves a normal block behind in the same object.
+                    sb.Append(b == null ? '.' : (b is IDisruptSpecialBlock l ? l.savingBlockType : b.blockType).ToString()[0]);
                 }
                 sb.Append('\n');
             }

@@ -117,7 +117,7 @@ namespace Tests
             Driver d = Play(new[] { Empty, col, col, col, col, col, col, "LNNNNNN." }, 0, 0, 4);
             Assert.Null(d.Drag(0, 7, 7));
             d.Wait(2);
-            Assert.Equal("L.......", Game.Rows(d)[7]);
+            Assert.Equal("N.......", Game.Rows(d)[7]);
             Assert.Equal(OnBlockType.NormalBlock, GameDataManager2.gameSituation_Cache.boardData[0, 7].onBlockType);
 
             // The column through it is filled: the second clear takes it.
@@ -134,7 +134,7 @@ namespace Tests
             Driver d = Play(new[] { col, col, col, col, col, col, ".LNNNNNN", Empty }, 5, 4, 4);
             Assert.Null(d.Drag(0, 0, 6));
             d.Wait(2);
-            Assert.Equal(new[] { Empty, Empty, Empty, Empty, Empty, Empty, ".L......", "N......." }, Game.Rows(d));
+            Assert.Equal(new[] { Empty, Empty, Empty, Empty, Empty, Empty, ".N......", "N......." }, Game.Rows(d));
             Assert.Equal(OnBlockType.NormalBlock, GameDataManager2.gameSituation_Cache.boardData[1, 6].onBlockType);
         }
 

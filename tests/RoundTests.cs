@@ -90,6 +90,8 @@ namespace Tests
             Assert.Null(d.Press("ChangeItemButton"));
             Assert.Null(d.Tap(1));
             Assert.False(counter.IsPlaying);
+            // The item's highlight came on for the countdown only.
+            Assert.Single(d.log, l => l == "ISCOUNT: True");
             d.Wait(6);
             Assert.Equal(GameEndState.None, InGameData.Instance.gameEndState);
             Assert.DoesNotContain(d.log, l => l.Contains("GameOver"));
@@ -127,6 +129,32 @@ namespace Tests
         }
 
         [Fact]
+        public void StuckHandWithoutItemUsesEndsAtOnceAndTheNextPlayStartsANewRound()
+        {
+            string prefs = Game.SavedRound(TwoByTwoHole, new[] { 10, 10, 10 });
+            Game.Change<GameSituation>(DataType.GameSituation, s => { s.inGameData.leftChangeItemCount = 0; s.inGameData.currScore = 47; });
+            Game.Play(prefs);
+            Assert.Equal(GameEndState.NoSpace, InGameData.Instance.gameEndState);
+
+            Driver d = Game.Play(prefs);
+            Assert.Equal(Game.EmptyBoard, Game.Rows(d));
+            Assert.Equal(0, InGameData.Instance.score);
+            Assert.Equal(5, InGameData.Instance.CurChangeCount);
+        }
+
+        [Fact]
+        public void ChangeItemDoesNothingWhenNoReplacementCanLand()
+        {
+            // Full but the diagonal: only the single fits, and it is never drawn as a replacement.
+            string[] diagonal = Enumerable.Range(0, 8).Select(i => Full.Remove(i, 1).Insert(i, ".")).ToArray();
+            Driver d = Game.Play(Game.SavedRound(diagonal, new[] { 0 }));
+            Assert.Null(d.Press("ChangeItemButton"));
+            Assert.Null(d.Tap(0));
+            Assert.Equal(100, Coins());
+            Assert.Contains(" 0:0 #", d.Board());
+        }
+
+        [Fact]
         public void ContinueAfterTheEndOpensAHoleOnce()
         {
             Driver d = Game.Play(Game.SavedRound(OneSpot, new[] { 1, 10, 10 }));
@@ -151,13 +179,25 @@ namespace Tests
         [Fact]
         public void ClearingEnoughLinesShowsTheUnlockPopup()
         {
+            // Shapes 9 and 10 unlock together at 10 lines; 10 has not been shown yet.
             string side = ".....NNN";
-            Driver d = Game.Play(Game.SavedRound(new[] { side, side, side, side, side, "NNNNN...", "NNNNN...", "NNNNN..." }, new[] { 10, 1, 1 }));
+            string prefs = Game.SavedRound(new[] { side, side, side, side, side, "NNNNN...", "NNNNN...", "NNNNN..." }, new[] { 10, 1, 1 });
+            Game.Change<GameSituation>(DataType.GameSituation, s => s.inGameData.breakLineCount = 10);
+            Game.Change<UserInfo>(DataType.UserInfo, u => u.unblockIdList.AddRange(new[] { 8, 9 }));
+            Driver d = Game.Play(prefs);
             Assert.Null(d.Drag(0, 5, 5));
             d.Wait(1);
-            Assert.Equal(6, InGameData.Instance.BreakLineCount);
-            Assert.Equal(8, InGameData.Instance.unlockShowShapeID);
+            Assert.Equal(16, InGameData.Instance.BreakLineCount);
+            Assert.Equal(10, InGameData.Instance.unlockShowShapeID);
+            Assert.Equal(new[] { 8, 9, 10 }, Game.Saved<UserInfo>(prefs, DataType.UserInfo).unblockIdList);
             Assert.Equal(PopupType.ShapeUnlockPopup, FENLEVIA.Util.Singleton<PopupManager>.Instance.popupStack.Peek());
+
+            // Closed by back, its auto-close no longer runs: the shop opened next stays.
+            d.Back();
+            d.Wait(0.5f);
+            Assert.Null(d.Press("CoinButton"));
+            d.Wait(3);
+            Assert.Equal(PopupType.ShopPopup, FENLEVIA.Util.Singleton<PopupManager>.Instance.popupStack.Peek());
         }
 
         [Fact]

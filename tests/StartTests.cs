@@ -56,6 +56,8 @@ namespace Tests
             d.Wait(1.5f);
             Assert.Equal(SceneType.InGameScene, Scene());
 
+            // A second back while the scene leaves does nothing.
+            d.Back();
             d.Back();
             d.Wait(1.5f);
             Assert.Equal(SceneType.TitleScene, Scene());

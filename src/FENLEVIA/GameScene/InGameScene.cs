@@ -16,10 +16,11 @@ namespace FENLEVIA.GameScene
         }
 
         /// <summary>
-        /// The round is saved and left, then the title shows.
+        /// The round is saved and left, then the title shows; the back key stays off until it has.
         /// </summary>
         public override void OnPressedBackKey()
         {
+            BackKeyManager.Instance.isEnable = false;
             InGameController.Instance.LeaveRound();
             Singleton<GameSceneManager>.Instance.ChangeScene(SceneType.TitleScene);
         }

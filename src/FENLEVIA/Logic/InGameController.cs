@@ -97,7 +97,7 @@ namespace FENLEVIA.Logic
 
         /// <summary>
         /// The change item's button: cancels an item in use, opens the shop when coins are short,
-        /// else hands the pieces to the item.
+        /// else hands the pieces to the item, when some replacement can land.
         /// </summary>
         public void OnPressedChangeItem()
         {
@@ -107,7 +107,7 @@ namespace FENLEVIA.Logic
                 changeItem.OnCancelUsingItem();
                 return;
             }
-            if (!changeItem.curEnable || shapeGenerator.IsShowingAnimation()) { return; }
+            if (!changeItem.curEnable || shapeGenerator.IsShowingAnimation() || !shapeGenerator.IsHaveCanLandShapeData()) { return; }
 
             if (GameDataManager2.userInfo_Cache.coin.val < SdbInstance<CommonSetting>.Get().changeItemCost)
             {
@@ -144,7 +144,7 @@ namespace FENLEVIA.Logic
 
         /// <summary>
         /// Writes board, pieces, ignore list and InGameData into the saved situation. During the
-        /// tutorial it only counts the drop.
+        /// tutorial it only counts the drop; an ended round keeps its reset save.
         /// </summary>
         public void SaveInGameData()
         {
@@ -153,6 +153,7 @@ namespace FENLEVIA.Logic
                 gameBoard.tutoDragCount++;
                 return;
             }
+            if (isRoundEnd) { return; }
             var situation = GameDataManager2.gameSituation_Cache;
             // A copy, so that releasing the board later does not wipe the saved layout.
             situation.boardData = CopyBoard(gameBoard.GetSaveBoardData());

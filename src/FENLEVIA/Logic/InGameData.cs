@@ -80,8 +80,8 @@ namespace FENLEVIA.Logic
         }
 
         /// <summary>
-        /// A shape whose requireLine was passed by this change and that the player has not seen
-        /// unlocked yet is shown in ShapeUnlockPopup, behind any open popup.
+        /// The first shape whose requireLine is reached and that the player has not seen unlocked
+        /// yet is shown in ShapeUnlockPopup, behind any open popup; a later change shows the next.
         /// </summary>
         private void CheckUnlockShape(int prevCount, int newCount)
         {
@@ -89,7 +89,7 @@ namespace FENLEVIA.Logic
             var unlockedList = GameDataManager2.userInfo_Cache.unblockIdList;
             for (int i = 0; i < shapes.Length; i++)
             {
-                if (shapes[i].requireLine <= prevCount || shapes[i].requireLine > newCount
+                if (shapes[i].requireLine == 0 || shapes[i].requireLine > newCount
                     || unlockedList.Contains(shapes[i].shapeId))
                 {
                     continue;

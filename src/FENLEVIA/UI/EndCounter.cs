@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using FENLEVIA.Base;
+using FENLEVIA.Logic;
 using FENLEVIA.Util;
 
 namespace FENLEVIA.UI
@@ -43,6 +44,7 @@ namespace FENLEVIA.UI
         {
             countRoutine = RestartCo(countRoutine, null);
             countText.gameObject.SetActive(false);
+            InGameData.Instance.isCounting = false;
         }
 
         private IEnumerator CountRoutine(Action OnCountEnd)

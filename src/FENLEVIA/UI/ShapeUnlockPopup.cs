@@ -53,6 +53,7 @@ namespace FENLEVIA.UI
             
             // Blocks return to blockPool on close so the next unlock can reuse them.
             showShape.ReleaseShape(blockPool);
+            waitCo = RestartCo(waitCo, null);
         }
 
         public override IEnumerator ShowPopup()
