@@ -40,6 +40,21 @@ namespace Tests
             return cell.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
         }
 
+        /// <summary>Presses a buy button while the store takes payment.</summary>
+        static void PressPaid(Driver d, string name)
+        {
+            FakeStore.takesPayment = true;
+            try
+            {
+                Assert.Null(d.Press(name));
+                d.Wait(1);
+            }
+            finally
+            {
+                FakeStore.takesPayment = false;
+            }
+        }
+
         static string CoinText(string area = "TitleCoinArea")
         {
             return GameObject.Find(area + "Text").GetComponent<Text>().text;
@@ -132,17 +147,8 @@ namespace Tests
         {
             string prefs = Game.NewPrefs();
             Driver d = OpenShop(prefs);
-            FakeStore.takesPayment = true;
-            try
-            {
-                // The last pack: coin_pack_4 gives coins[3].
-                Assert.Null(d.Press("BuyButton5"));
-                d.Wait(0.5f);
-            }
-            finally
-            {
-                FakeStore.takesPayment = false;
-            }
+            // The last pack: coin_pack_4 gives coins[3].
+            PressPaid(d, "BuyButton5");
 
             int end = 100 + Setting.coins[3];
             Assert.Equal(end, GameDataManager2.userInfo_Cache.coin.val);
@@ -201,16 +207,7 @@ namespace Tests
             Assert.Null(d.Press("BuyButton1"));
             d.Wait(1);
             Assert.Equal(new[] { PopupType.RemoveAdPopup, PopupType.ShopPopup }, PopupManager.Instance.popupStack);
-            FakeStore.takesPayment = true;
-            try
-            {
-                Assert.Null(d.Press("RemoveAdBuyButton"));
-                d.Wait(1);
-            }
-            finally
-            {
-                FakeStore.takesPayment = false;
-            }
+            PressPaid(d, "RemoveAdBuyButton");
 
             Assert.True(Game.Saved<UserInfo>(prefs, DataType.UserInfo).isRemoveAd.val);
             Assert.False(Banner.IsShowing);

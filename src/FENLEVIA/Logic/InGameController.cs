@@ -84,10 +84,7 @@ namespace FENLEVIA.Logic
                 tutorial.StopTutorial();
                 return;
             }
-            if (!isRoundEnd)
-            {
-                SaveInGameData();
-            }
+            SaveInGameData();
             endCounter.StopCounter();
             infoToast.SkipToast();
             gameBoard.Release();
@@ -197,7 +194,6 @@ namespace FENLEVIA.Logic
         {
             isRoundEnd = true;
             var inGameData = InGameData.Instance;
-            inGameData.isCounting = false;
             inGameData.gameEndState = endState;
             endCounter.StopCounter();
             infoToast.SkipToast();

@@ -31,10 +31,9 @@ namespace FENLEVIA.Logic
             get { return breakLineCount; }
             set
             {
-                int prevCount = breakLineCount;
                 breakLineCount = value;
                 OnNotifyChangedBreakLine(value);
-                CheckUnlockShape(prevCount, value);
+                CheckUnlockShape(value);
             }
         }
 
@@ -83,7 +82,7 @@ namespace FENLEVIA.Logic
         /// The first shape whose requireLine is reached and that the player has not seen unlocked
         /// yet is shown in ShapeUnlockPopup, behind any open popup; a later change shows the next.
         /// </summary>
-        private void CheckUnlockShape(int prevCount, int newCount)
+        private void CheckUnlockShape(int newCount)
         {
             var shapes = SdbInstance<ShapeArray>.Get().shapes;
             var unlockedList = GameDataManager2.userInfo_Cache.unblockIdList;
