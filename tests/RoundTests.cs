@@ -81,6 +81,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ChangeItemGivesTheOnlyFittingShapeEvenWhenAnotherSlotHoldsIt()
+        {
+            // Only the 1x2 fits; the first slot keeps a 3x3 that is not drawable yet.
+            Driver d = Game.Play(Game.SavedRound(OneSpot, new[] { 10, 10, 1 }));
+            Assert.Null(d.Press("ChangeItemButton"));
+            Assert.Null(d.Tap(0));
+            d.Wait(0.5f);
+            Assert.Contains(" 0:1 ", d.Board());
+        }
+
+        [Fact]
         public void StuckHandStartsTheCountdownAndTheItemStopsIt()
         {
             Driver d = Game.Play(Game.SavedRound(TwoByTwoHole, new[] { 10, 10, 10 }));

@@ -24,7 +24,7 @@ namespace FENLEVIA
 			}
 		}
 
-		public void LoginGameService()
+		public void LoginGameService(System.Action onSignedIn = null)
 		{
 			if( !NPBinding.GameServices.IsAvailable() )
 			{
@@ -39,6 +39,7 @@ namespace FENLEVIA
 					UnityEngine.Debug.Log("Sign-In Successfully");
 					
 					UnityEngine.Debug.Log("Local User Details : " + NPBinding.GameServices.LocalUser.ToString());
+					if (onSignedIn != null) { onSignedIn(); }
 				}
 				else
 				{
@@ -64,14 +65,15 @@ namespace FENLEVIA
 		}
 		
 		/// <summary>
-		/// Authentication is asynchronous, so the leaderboard is requested before a sign-in started
-		/// here has finished.
+		/// Authentication is asynchronous, so a sign-in started here shows the leaderboard once it
+		/// has succeeded.
 		/// </summary>
 		public void ShowHighScoreRanking()
 		{
 			if(!NPBinding.GameServices.LocalUser.IsAuthenticated)
 			{
-				LoginGameService();
+				LoginGameService(() => ShowLeaderBoard(highScoreID));
+				return;
 			}	
 			ShowLeaderBoard(highScoreID);
 		}

@@ -31,7 +31,7 @@ namespace FENLEVIA
         ObjectPool<Dimming> dimmingPool;
         Stack<Dimming> dimmingStack;
 
-        Coroutine loadContentRoutine;
+        Dictionary<PopupType, Coroutine> loadContentRoutines = new Dictionary<PopupType, Coroutine>();
 
         CommonSetting commonSetting;
         ShapeGenerator shapeGene;
@@ -97,7 +97,7 @@ namespace FENLEVIA
             
             // The content wait starts only after the show animation; HidePopupRoutine stops it.
             if (popupDic[showingPopup] is ILoadContentPopup)
-                loadContentRoutine = StartCoroutine((popupDic[showingPopup] as ILoadContentPopup).WaitforContent());
+                loadContentRoutines[showingPopup] = StartCoroutine((popupDic[showingPopup] as ILoadContentPopup).WaitforContent());
 
             isTransition = false;
         }
@@ -136,7 +136,8 @@ namespace FENLEVIA
         {
             isTransition = true;
 
-            if (loadContentRoutine != null)
+            Coroutine loadContentRoutine;
+            if (loadContentRoutines.TryGetValue(hidingPopup, out loadContentRoutine) && loadContentRoutine != null)
                 StopCoroutine(loadContentRoutine);
 
             yield return popupDic[hidingPopup].HidePopup();

@@ -56,11 +56,13 @@ namespace DG.Tweening
             });
         }
 
-        // Fast: each angle takes the short way round; SetRelative turns by the given angles.
+        // Fast: each angle takes the short way round; FastBeyond360: goes to the angles as given,
+        // full turns included; SetRelative turns by the given angles.
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             float[] s = A(target.rotation.eulerAngles), e = A(endValue);
-            for (int i = 0; i < 3; i++) e[i] = s[i] + ((e[i] - s[i]) % 360 + 540) % 360 - 180;
+            if (mode == RotateMode.Fast)
+                for (int i = 0; i < 3; i++) e[i] = s[i] + ((e[i] - s[i]) % 360 + 540) % 360 - 180;
             Tweener t = To(target, duration, s, e, a => target.rotation = Quaternion.Euler(a[0], a[1], a[2]));
             t.by = A(endValue);
             return t;

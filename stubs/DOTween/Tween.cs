@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public enum Ease { Linear, OutQuad, InOutQuad, InOutSine, OutBack, InOutBack, OutBounce }
     public enum LoopType { Yoyo }
-    public enum RotateMode { Fast }
+    public enum RotateMode { Fast, FastBeyond360 }
 
     public abstract class Tween
     {

@@ -61,7 +61,7 @@ namespace FENLEVIA.Logic
         {
             base.ReleaseBlock();
             // Clears any leftover spin from BreakBlock so a pooled block comes back upright.
-            frontImage.transform.rotation = new Quaternion(0, 0, 0, 0);
+            frontImage.transform.rotation = new Quaternion(0, 0, 0, 1);
         }
 
         public override void ActivateBlock(bool isActivate, float changeTime)
@@ -82,7 +82,7 @@ namespace FENLEVIA.Logic
         public override IEnumerator BreakBlock( Action Complete = null)
         {
             StopIdleEffect();
-            frontImage.transform.rotation = new Quaternion(0, 0, 0, 0);
+            frontImage.transform.rotation = new Quaternion(0, 0, 0, 1);
             blockFade.gameObject.SetActive(true);
             blockFade.transform.localScale = Vector2.one;
             blockFade.color = new Color(blockFade.color.r, blockFade.color.g, blockFade.color.b, 1f);
@@ -90,7 +90,7 @@ namespace FENLEVIA.Logic
             blockFade.transform.DOScale(2, 0.5f);
             // Yielding the tween itself, not WaitForCompletion, does not wait for the 1s spin to
             // end, so the particle fires while the spin and fade are still running.
-            yield return frontImage.transform.DORotate(new Vector3(0, 0, -540), 1f, RotateMode.Fast);
+            yield return frontImage.transform.DORotate(new Vector3(0, 0, -540), 1f, RotateMode.FastBeyond360);
             Singleton<BoardParticlePool>.Instance.FireParticle(BoardParticleType.Boom_Effect, this.transform.position, shapeID);
             yield return frontImage.transform.DOScale(1.3f, 0.6f).WaitForCompletion();
             yield return frontImage.transform.DOScale(1f, 0.4f).WaitForCompletion();

@@ -274,7 +274,7 @@ namespace FENLEVIA.Logic
                 eff_fade.DOFade(0, 0.2f);
                 eff_fade.transform.localScale = Vector3.one;
                 iconTrs.localScale = Vector3.one;
-                iconTrs.rotation = new Quaternion(0, 0, 0, 0);
+                iconTrs.rotation = new Quaternion(0, 0, 0, 1);
                 itemTutorial.StopTutoFinger();
             }
         }

@@ -103,7 +103,7 @@ namespace FENLEVIA.Logic
             blockTypeList.Clear();
             isCanMove = true;
             blockArrIdx = 0;
-            transform.rotation = new Quaternion(0, 0, 0, 0);
+            transform.rotation = new Quaternion(0, 0, 0, 1);
             // Pieces five cells wide or tall start at 90% size so they fit their slot.
             if (shapeArr.width >= 5 || shapeArr.height >= 5)
                 orignalSize = new Vector3(0.9f, 0.9f, 0.9f);
@@ -346,7 +346,7 @@ namespace FENLEVIA.Logic
         private void CompleteTweener(Tweener tween)
         {
             if (tween == null) { return; }
-            if (!tween.IsActive())
+            if (tween.IsActive())
             {
                 tween.Complete();
             }

@@ -357,14 +357,13 @@ namespace FENLEVIA.Logic
                 }
             }
             // If nothing distinct remains, falls back to the first slot's shape, then to the
-            // previous shape, when either still fits.
+            // previous shape, when either still fits, then to any shape that fits.
             if (tempLandShapeList.Count == 0)
             {
                 if (shapeList.Count > 0) // 한 슬롯이 비어 있는데 해당 필드삽입 모양이 다른 블럭을 보고 있을 때
                 {
-                    // Indexes canUseShapes by shape id, so this relies on the list's positions
-                    // matching shape ids.
-                    ShapeData shapeData = canUseShapes[shapeList[0].shapeID];
+                    // totalShapes is indexed by shape id (shapes[i].shapeId == i).
+                    ShapeData shapeData = totalShapes[shapeList[0].shapeID];
                     for (int i = 0; i < canLandShapeList.Count; i++)
                     {
                         if (shapeData.shapeId == canLandShapeList[i].shapeId)
@@ -374,7 +373,7 @@ namespace FENLEVIA.Logic
                     }
                 }
 
-                ShapeData shapeDataByPrevID = canUseShapes[prevShapeID];
+                ShapeData shapeDataByPrevID = totalShapes[prevShapeID];
                 for (int i = 0; i < canLandShapeList.Count; i++)
                 {
                     if (shapeDataByPrevID.shapeId == canLandShapeList[i].shapeId)
@@ -382,6 +381,7 @@ namespace FENLEVIA.Logic
                         return shapeDataByPrevID;
                     }
                 }
+                tempLandShapeList = canLandShapeList;
             }
             // Random.Range with ints excludes the top, so every remaining candidate can be chosen.
             return tempLandShapeList[Random.Range(0, tempLandShapeList.Count)];
