@@ -55,6 +55,23 @@ namespace Tests
         }
 
         [Fact]
+        public void BucketFilesWithWindowsLineEndsStillBindTheListedApp()
+        {
+            string bucket = Path.Combine(System.AppContext.BaseDirectory, "crosspromo");
+            string dir = Path.Combine(Path.GetTempPath(), "crlf-crosspromo-" + System.Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(bucket, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(dir, Path.GetRelativePath(bucket, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                if (file.EndsWith(".txt")) { File.WriteAllText(copy, File.ReadAllText(file).Replace("\n", "\r\n") + "\r\n"); }
+                else { File.Copy(file, copy); }
+            }
+            Driver d = Game.Start(crosspromo: dir);
+            Assert.Null(d.Press("CrossBanner"));
+            Assert.Contains("[url] https://example.com/android/SampleApp?from=us-banner", d.log);
+        }
+
+        [Fact]
         public void RankingButtonPrintsTheHighScoreTheRoundReported()
         {
             // A board where no 2x2 piece fits: the round ends once the change countdown runs out.

@@ -29,6 +29,7 @@ namespace MPGamePackage
     string[] intersitialRes = { "btn_close.png", "btn_play.png", "content.png", "app_link.txt" };
 
     List<string> curCountryAdAppList = new List<string>();
+    bool isInterCanceled;
 
     public  string bucketBaseName = "crosspromo-example";
     public  string categoryKR = "general";
@@ -177,22 +178,23 @@ namespace MPGamePackage
     #region Intersitial
 
     /// <summary>
-    /// Polls each frame until the interstitial step finishes. ShowIntersitial still refuses if
-    /// nothing was bound.
+    /// Polls each frame until the interstitial step finishes, then shows it unless CancelIntersitial
+    /// was called meanwhile. ShowIntersitial still refuses if nothing was bound.
     /// </summary>
     public IEnumerator WaitforShowIntersitial ()
     {
+      isInterCanceled = false;
       while (interDownloadDone == false) {
         yield return null;
       }
-      if (crossIntersitial != null) {
+      if (crossIntersitial != null && !isInterCanceled) {
         crossIntersitial.ShowIntersitial();
       }
     }
 
     public void CancelIntersitial ()
     {
-      StopCoroutine (WaitforShowIntersitial ());
+      isInterCanceled = true;
       if (crossIntersitial != null) {
         crossIntersitial.OnPressedCloseButton();
       }
@@ -230,7 +232,7 @@ namespace MPGamePackage
       yield return DownloadString(downloadLink);
 
       if (curDownloadString != null) {
-	string[] adAppArr = curDownloadString.Split ('\n');
+	string[] adAppArr = curDownloadString.Split (new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < adAppArr.Length; i++) {
           // This app's own name is dropped so it never promotes itself. Each kept name gets a
           // trailing slash so it can be joined as a path.
@@ -275,7 +277,7 @@ namespace MPGamePackage
 	  yield return DownloadString (downloadLink);
 	  // The first line is the Android link and the second the iOS link. Fewer than two lines
 	  // leaves both null, so the model is incomplete.
-	  string[] strArr = curDownloadString != null ? curDownloadString.Split ('\n') : new string[0];
+	  string[] strArr = curDownloadString != null ? curDownloadString.Split (new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
 	  if (strArr.Length >= 2) {
 	    newInterModel.andLink = strArr [ 0 ];
 	    newInterModel.iosLink = strArr [ 1 ];
@@ -315,7 +317,7 @@ namespace MPGamePackage
           break;
         case "app_link":
           yield return DownloadString(downloadLink);
-          string[] strArr = curDownloadString != null ? curDownloadString.Split ('\n') : new string[0];
+          string[] strArr = curDownloadString != null ? curDownloadString.Split (new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
           if (strArr.Length >= 2) {
             newBannerModel.andLink = strArr [ 0 ];
             newBannerModel.iosLink = strArr [ 1 ];
@@ -393,9 +395,8 @@ namespace MPGamePackage
         string bannerLinkPath = curCountryPath + bannerResources [ 2 ].Split ('.') [ 0 ];
         bm.appIcon = Resources.Load<Sprite> (bannerIconPath);
         bm.bannerBG = Resources.Load<Sprite> (bannerBgPath);
-        string link_txt = Resources.Load<TextAsset> (bannerLinkPath).text;
-        if (link_txt.Length >= 2) {
-          string[] darr = link_txt.Split ('\n');
+        string[] darr = Resources.Load<TextAsset> (bannerLinkPath).text.Split (new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        if (darr.Length >= 2) {
           bm.andLink = darr [ 0 ];
           bm.iosLink = darr [ 1 ];
         }
