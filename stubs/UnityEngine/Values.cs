@@ -41,15 +41,11 @@ namespace UnityEngine
         public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
     }
 
-    /// <summary>
-    /// A zero quaternion (what new Quaternion(0,0,0,0) gives) acts as identity when rotating.
-    /// </summary>
     public struct Quaternion
     {
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-        Quaternion N { get { return x == 0 && y == 0 && z == 0 && w == 0 ? identity : this; } }
 
         public static Quaternion Euler(float x, float y, float z)
         {
@@ -65,7 +61,7 @@ namespace UnityEngine
         {
             get
             {
-                var q = N;
+                var q = this;
                 double sx = -2 * (q.y * q.z - q.w * q.x), ex, ey, ez;
                 if (Math.Abs(sx) < 0.9999)
                 {
@@ -84,11 +80,10 @@ namespace UnityEngine
         }
         static float Deg(double r) { var a = (float)(r * 180 / Math.PI) % 360; return a < 0 ? a + 360 : a + 0f; }
 
-        public static Quaternion Inverse(Quaternion q) { q = q.N; return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
-            a = a.N; b = b.N;
             return new Quaternion(
                 a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
                 a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -98,7 +93,6 @@ namespace UnityEngine
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
-            q = q.N;
             var u = new Vector3(q.x, q.y, q.z);
             var t = Vector3.Cross(u, v) * 2;
             return v + t * q.w + Vector3.Cross(u, t);
