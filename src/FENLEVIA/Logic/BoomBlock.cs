@@ -61,7 +61,7 @@ namespace FENLEVIA.Logic
         {
             base.ReleaseBlock();
             // Clears any leftover spin from BreakBlock so a pooled block comes back upright.
-            frontImage.transform.rotation = new Quaternion(0, 0, 0, 1);
+            frontImage.transform.rotation = Quaternion.identity;
         }
 
         public override void ActivateBlock(bool isActivate, float changeTime)
@@ -82,7 +82,7 @@ namespace FENLEVIA.Logic
         public override IEnumerator BreakBlock( Action Complete = null)
         {
             StopIdleEffect();
-            frontImage.transform.rotation = new Quaternion(0, 0, 0, 1);
+            frontImage.transform.rotation = Quaternion.identity;
             blockFade.gameObject.SetActive(true);
             blockFade.transform.localScale = Vector2.one;
             blockFade.color = new Color(blockFade.color.r, blockFade.color.g, blockFade.color.b, 1f);

@@ -108,7 +108,7 @@ namespace FENLEVIA.Logic
                 StopCoroutine(impactIconRoutine);
                 iconTrs.DOKill();
                 // Rotation is reset only if a wobble coroutine was ever started.
-                iconTrs.rotation = new Quaternion(0, 0, 0, 1);
+                iconTrs.rotation = Quaternion.identity;
             }
         }
 
@@ -274,7 +274,7 @@ namespace FENLEVIA.Logic
                 eff_fade.DOFade(0, 0.2f);
                 eff_fade.transform.localScale = Vector3.one;
                 iconTrs.localScale = Vector3.one;
-                iconTrs.rotation = new Quaternion(0, 0, 0, 1);
+                iconTrs.rotation = Quaternion.identity;
                 itemTutorial.StopTutoFinger();
             }
         }

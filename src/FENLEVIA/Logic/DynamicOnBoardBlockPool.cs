@@ -91,7 +91,7 @@ namespace FENLEVIA.Logic
             // already back in the pool.
             block.transform.DOKill();
             block.transform.SetParent(this.transform);
-            block.transform.rotation = new Quaternion(0, 0, 0, 1);
+            block.transform.rotation = Quaternion.identity;
             block.ReleaseBlock();
             // A block whose type has no pool entry would throw here.
             blockPoolDic[block.blockType].Push(block);

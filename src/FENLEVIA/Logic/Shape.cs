@@ -103,7 +103,7 @@ namespace FENLEVIA.Logic
             blockTypeList.Clear();
             isCanMove = true;
             blockArrIdx = 0;
-            transform.rotation = new Quaternion(0, 0, 0, 1);
+            transform.rotation = Quaternion.identity;
             // Pieces five cells wide or tall start at 90% size so they fit their slot.
             if (shapeArr.width >= 5 || shapeArr.height >= 5)
                 orignalSize = new Vector3(0.9f, 0.9f, 0.9f);

@@ -49,7 +49,7 @@ namespace FENLEVIA.Logic
             transform.SetParent(parent);
             transform.position = worldPos;
             transform.localScale = Vector3.one;
-            transform.rotation = new Quaternion(0, 0, 0, 1);
+            transform.rotation = Quaternion.identity;
         }
 
         /// <summary>
