@@ -25,7 +25,7 @@ namespace FENLEVIA
             }
             // Init Situation
             GameSituation situation = new GameSituation();
-            situation.ResetGameSituation(5);
+            situation.ResetGameSituation(Logic.InGameController.changeItemMax);
             gameSituation_Cache = InitData<GameSituation>(DataType.GameSituation, situation);
 
             // Init UserInfo

@@ -181,7 +181,7 @@ namespace FENLEVIA.Logic
 
             // Tutorial saving uses fresh data from a new game situation, not the tutorial layout.
             var gSituation = new GameSituation();
-            gSituation.ResetGameSituation(5);
+            gSituation.ResetGameSituation(InGameController.changeItemMax);
 
             saveBlockData = gSituation.boardData;
 

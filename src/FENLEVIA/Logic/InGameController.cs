@@ -22,7 +22,7 @@ namespace FENLEVIA.Logic
         public InfoToast infoToast;
 
         /// <summary>Change item uses a new round starts with.</summary>
-        private const int changeItemMax = 5;
+        public const int changeItemMax = 5;
 
         private FirstPlayTutorial tutorial;
         private bool isRoundEnd;
