@@ -70,9 +70,7 @@ namespace FENLEVIA.Logic
             if (bt == OnBlockType.None)
                 return null;
 
-            OnBoardBlock ob = null;
-
-            ob = blockPoolDic[bt].Pop();
+            OnBoardBlock ob = blockPoolDic[bt].Pop();
             // blockType is set on every pop because PushBlock uses it to pick the pool it returns
             // to.
             ob.blockType = bt;

@@ -223,8 +223,7 @@ namespace FENLEVIA.Logic
             {
                 array = GameUtil.RotateToRightArray<bool>(array);
             }
-            ArrayLayout tempArrLayout = GameUtil.BoolArrayToArrLayout(array);
-            return tempArrLayout;
+            return GameUtil.BoolArrayToArrLayout(array);
         }
 
         private bool IsEmptyList()
@@ -424,7 +423,7 @@ namespace FENLEVIA.Logic
 
             if (blockData == null)
             {
-                if (GameUtil.IsSpawnSpecialBlock(gameSetting.specialBlockCycleDic[OnBlockType.LayerBlock2], InGameData.Instance.BreakLineCount))
+                if (GameUtil.IsSpawnSpecialBlock(cycle, InGameData.Instance.BreakLineCount))
                 {
                     isSpawn = true;
                     spawnIdx = Random.Range(0, count);

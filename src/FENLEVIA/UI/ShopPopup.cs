@@ -52,7 +52,7 @@ namespace FENLEVIA.UI
             oriPopupSize = rectTrs.sizeDelta;
 
             isLoadAllProduct = false;
-            isRestoreButtonVisible = Application.platform == RuntimePlatform.IPhonePlayer ? true : false;
+            isRestoreButtonVisible = Application.platform == RuntimePlatform.IPhonePlayer;
 
             bool isRemoveAd = GameDataManager2.userInfo_Cache.isRemoveAd.val;
             commonSetting = SdbInstance<CommonSetting>.Get();
