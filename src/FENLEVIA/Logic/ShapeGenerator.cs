@@ -299,17 +299,17 @@ namespace FENLEVIA.Logic
                 if (gameBoard.IsOverlapedShape(canUseShapes[i].shapeArr, canUseShapes[i].rotateCnt))
                 {
                     //IGNORE  LIST Check
-                    bool isAdd = false;
+                    bool isIgnored = false;
                     for (int j = 0; j < gameSetting.ignoreBlockIDs.Length; j++)
                     {
                         //ignore쪽으로
                         if (gameSetting.ignoreBlockIDs[j] == canUseShapes[i].shapeId)
                         {
-                            isAdd = true;
+                            isIgnored = true;
                             break;
                         }
                     }
-                    if (isAdd)
+                    if (isIgnored)
                         continue;
 
                     canLandShapeList.Add(canUseShapes[i]);
