@@ -61,18 +61,17 @@ namespace UnityEngine
         {
             get
             {
-                var q = this;
-                double sx = -2 * (q.y * q.z - q.w * q.x), ex, ey, ez;
+                double sx = -2 * (y * z - w * x), ex, ey, ez;
                 if (Math.Abs(sx) < 0.9999)
                 {
                     ex = Math.Asin(sx);
-                    ey = Math.Atan2(2 * (q.x * q.z + q.w * q.y), 1 - 2 * (q.x * q.x + q.y * q.y));
-                    ez = Math.Atan2(2 * (q.x * q.y + q.w * q.z), 1 - 2 * (q.x * q.x + q.z * q.z));
+                    ey = Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
+                    ez = Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
                 }
                 else
                 {
                     ex = Math.Sign(sx) * Math.PI / 2;
-                    ey = Math.Atan2(-2 * (q.x * q.z - q.w * q.y), 1 - 2 * (q.y * q.y + q.z * q.z));
+                    ey = Math.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
                     ez = 0;
                 }
                 return new Vector3(Deg(ex), Deg(ey), Deg(ez));
